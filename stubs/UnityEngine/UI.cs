@@ -1,0 +1,91 @@
+// Stand-in for UnityEngine.UI: Text, Image, Button, Slider and ScrollRect keeping what is set; clicks go through EngineHost.Click.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public int fontSize = 14;
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite;
+        public Type type;
+        public bool preserveAspect;
+        float m_FillAmount = 1f;
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged = new SliderEvent();
+        public bool wholeNumbers;
+        [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
+        public float value { get => m_Value; set => Set(value, true); }
+        public float normalizedValue
+        {
+            get => m_MaxValue == m_MinValue ? 0 : (m_Value - m_MinValue) / (m_MaxValue - m_MinValue);
+            set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * value;
+        }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+
+        void Set(float input, bool notify)
+        {
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (wholeNumbers) v = Mathf.Round(v);
+            if (v == m_Value) return;
+            m_Value = v;
+            if (notify) onValueChanged.Invoke(v);
+        }
+    }
+
+    public class ScrollRect : Behaviour
+    {
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content;
+        public bool horizontal = true, vertical = true;
+        public Vector2 velocity;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        Vector2 m_Normalized;
+
+        public Vector2 normalizedPosition
+        {
+            get => m_Normalized;
+            set { if (m_Normalized == value) return; m_Normalized = value; onValueChanged.Invoke(value); }
+        }
+        public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
+        public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
+        public void StopMovement() => velocity = Vector2.zero;
+    }
+}
