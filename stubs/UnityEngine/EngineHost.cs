@@ -419,7 +419,7 @@ namespace UnityEngine
                 bool stub = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
                     if (!stub && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     if (CopyValue(f.GetValue(src), map, stub, depth, out var v)) f.SetValue(dst, v);
                 }

@@ -114,19 +114,19 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
-        internal T GetComponentInChildren<T>(bool includeInactive)
+        internal T InChildren<T>(bool includeInactive)
         {
             if (!includeInactive && !gameObject.activeInHierarchy) return default;
             var c = gameObject.GetComponent<T>();
             if (c != null) return c;
             foreach (var child in children)
             {
-                c = child.GetComponentInChildren<T>(includeInactive);
+                c = child.InChildren<T>(includeInactive);
                 if (c != null) return c;
             }
             return default;
         }
-        internal T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] AllInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             Collect(list, includeInactive);
@@ -138,7 +138,7 @@ namespace UnityEngine
             list.AddRange(gameObject.components.OfType<T>());
             foreach (var child in children) child.Collect(list, includeInactive);
         }
-        internal T GetComponentInParent<T>()
+        internal T InParent<T>()
         {
             for (var t = this; t != null; t = t.parentT)
             {
