@@ -2,6 +2,10 @@ using System;
 using UnityEngine;
 using GoogleMobileAds.Api;
 
+public delegate void AdEvent(bool rewarded);
+public delegate void SkinAdEvent(int skinId);
+public delegate void LoadingEvent(bool loaded);
+
 
 
 /// <summary>

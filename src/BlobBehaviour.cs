@@ -3,6 +3,8 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.Events;
 
+public delegate void FuelEvent(float currentMass);
+
 public class BlobBehaviour : MonoBehaviour
 {
     #region Fields

@@ -90,7 +90,7 @@ public class BlobManager : MonoBehaviour
                     BlobValues blobValues = Blobs[i].GetComponent<BlobValues>();
 
                     if (blobValues.adsCount > 0 &&
-                        blobValues.openType == BlobValues.OpenType.Ad &&
+                        blobValues.openType == BlobValues.OpenType.Ads &&
                         !blobValues.isAvilable)
                         {
                         blobValues.adsCount--;
@@ -187,7 +187,7 @@ public class BlobManager : MonoBehaviour
         
         // Views are counted and saved only for locked ad-type skins. The returned number is how
         // many views remain.
-        if (blobValues.adsCount > 0 && blobValues.openType == BlobValues.OpenType.Ad && !blobValues.isAvilable)
+        if (blobValues.adsCount > 0 && blobValues.openType == BlobValues.OpenType.Ads && !blobValues.isAvilable)
         {
             
             GameManager.Instance.AdsSkinsWatched[id]++;

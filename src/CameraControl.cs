@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum SOUND { FISH_COLLECT = 0, COIN_COLLECT = 1 }
+
 /// <summary>
 /// Follows a static target upward and downward with a dead band, stretching tiled wall and
 /// background sprites so they appear to scroll at their own parallax speeds.

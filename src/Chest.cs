@@ -2,6 +2,12 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public interface IBonusObject
+{
+    void Bonus(BlobBehaviour blob);
+    void Bonus();
+}
+
 /// <summary>
 /// Opening the chest pays out coins, pauses the magnet bonus and plays a burst of 30 physical coins
 /// before the chest removes itself.

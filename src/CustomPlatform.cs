@@ -1,6 +1,8 @@
 using System.Linq;
 using UnityEngine;
 
+public enum PlatformType { moving, falling, stick, ice, bounce, regenerateHp }
+
 /// <summary>
 /// Platform behaviour driven by platformType. SetPlatformBehaviour must run before any trigger or
 /// Update, since it caches the sprite, collider and original position used everywhere else.

@@ -13,9 +13,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using com.flurry.android;
 using AppsFlyerSDK;
-using Stores;
 using VoxelBusters.NativePlugins;
  
 #if UNITY_PURCHASING
@@ -1076,7 +1074,7 @@ public class GameManager : MonoBehaviour
             LoadedTheGameSuccessfully = true;
 
             Text text = gameObject.AddComponent<Text>();
-            SunCubeStudio.Localization.UILocalization localization = gameObject.AddComponent<SunCubeStudio.Localization.UILocalization>();
+            ZaldeTra.Localization.UILocalization localization = gameObject.AddComponent<ZaldeTra.Localization.UILocalization>();
             localization.Key = "UI/Notification/Title";
             localization.OnChangeLocalization();
             string title = localization.UiText.text;
@@ -1926,4 +1924,27 @@ public class GameManager : MonoBehaviour
     }
     #endregion
 
+}
+
+public class BotManager : MonoBehaviour
+{
+}
+
+/// <summary>
+/// Binds the saved SaveData and GameData type names, whatever assembly wrote them, to this build's types.
+/// </summary>
+public sealed class VersionDeserializationBinder : SerializationBinder
+{
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        if (typeName == typeof(SaveData).FullName)
+        {
+            return typeof(SaveData);
+        }
+        if (typeName == typeof(GameData).FullName)
+        {
+            return typeof(GameData);
+        }
+        return null;
+    }
 }

@@ -6,9 +6,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Analytics;
-using VoxelBusters.NativePlugins.Demo;
 using ZaldeTra.Localization;
 using Exception = System.Exception;
+
+public delegate void GameEvent();
 
 public class MainInterfaceManager : MonoBehaviour {
 	public GameEvent gameEvent;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 public enum QuestType {Daily, Weekly, Permanent}
-public enum RewardType {Coins, XP}
-public enum TargetType {Distance, Time, Airtime, Flames }
+public enum RewardType {Coins, XP, Flaky, View}
+public enum TargetType {Distance, Time, Airtime, Flames, FinishXLevel, CollectXFlames, FlyXDistance, SpendTimeInMidAir, BounceOnXPlatforms, GetStuckInXPlatforms, TeleportXTimes, BreakXPlatforms, CollectXMagnet, CollectXRocket, DieXTimes }
 
 [CreateAssetMenu]
 public class IQuest : ScriptableObject

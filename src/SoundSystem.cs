@@ -1,5 +1,8 @@
 using UnityEngine;
 
+public delegate void GestureEvent(Gesture gesture);
+public delegate void BeginGestureEvent();
+
 /// <summary>
 /// Data for one recognized swipe; TouchTime is in seconds.
 /// </summary>

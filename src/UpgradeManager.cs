@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SunCubeStudio.Localization;
+using ZaldeTra.Localization;
 using System;
 using static StatsManager;
 
