@@ -250,9 +250,7 @@ public class BlockManager : MonoBehaviour
         {
             int difficulty = 0;
 
-            // Below 200 only easy sections are picked, so the medium range really begins at 200
-            // even though the threshold is 125.
-            if (currentPosition < 200f)
+            if (currentPosition < MediumDistanceTreshold)
             {
                 NextBlock = RoundRobin(0);
             }

@@ -190,7 +190,6 @@ public class BonusManager : MonoBehaviour
     {
         int coinMulti = GameManager.Instance.blob.CoinMultiplier + blobStats.CoinMultiplier + GameManager.Instance.CurrentDiamondMultiplier;
 
-        GameManager.Instance.AddMoney(coinMulti);
         GameManager.Instance.AddPerTryCoin(coinMulti);
 
         float randomVolume = UnityEngine.Random.Range(0.995f, 1.01f);

@@ -521,6 +521,7 @@ public class GameManager : MonoBehaviour
     public void ReachedFinish()
     {
         interfaceReference.SwitchCoinDisplay(true);
+        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
         if (CurrentLevel >= lastUncompleteLevel)
         {
             lastUncompleteLevel = CurrentLevel + 1;
@@ -607,8 +608,6 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
-        
         if (CurrentLevel < BlockManager.Instance.levelManager.Levels.Count - 1)
         {
             nextLevelReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel + 1, lastUncompleteLevel);
@@ -633,7 +632,6 @@ public class GameManager : MonoBehaviour
     {
         interfaceReference.CoinAnimation.gameObject.SetActive(true);
         interfaceReference.CoinAnimation.Play("CoinsAnimationNextLevel");
-        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
         playStartTime = Time.time - playStartTime;
         PerTryInfo.SecondsInMidAir = playStartTime;
         PerTryInfo.Distance = blob.ReachedHeight;
@@ -651,7 +649,6 @@ public class GameManager : MonoBehaviour
         {
             finishedQuests = new Queue<IQuest>();
         }
-        TotalFlamesCollected += PerTryInfo.Flames;
         List<IQuest> quests = questManager.UpdateProgress(TargetType.CollectXFlames, PerTryInfo.Flames);
         for (int i = 0; i < quests.Count; i++)
         {
@@ -887,7 +884,7 @@ public class GameManager : MonoBehaviour
                 Destroy(obj[i].gameObject);
             }
         }
-        if (spawnedBlob != null)
+        if (spawnedBlob != null && spawnedBlob.activeSelf)
         {
             if (blob != null)
             {
@@ -1237,6 +1234,7 @@ public class GameManager : MonoBehaviour
         GAME20 = GetBool("GAME20");
         SHARE = GetBool("SHARE");
         GameSessions = GetInt("GameSessions");
+        ChestsFound = GetInt("ChestsFound");
 
         totalPlayTime = new TimeSpan(GetInt("TotalPlayTimeHours"), GetInt("TotalPlayTimeMinutes"), GetInt("TotalPlayTimeSeconds"));
 
@@ -1248,7 +1246,6 @@ public class GameManager : MonoBehaviour
         ratedApp = GetBool("RatedApp");
         notNowPressed = GetBool("NotNowPressed");
 
-        GameSessions++;
         INCREMENT_GAME20_ACHIEVEMENT();
 
         string DailyQuestString = PlayerPrefs.GetString(DailyQuestDateString, (DateTime.Now - new TimeSpan(1, 0, 1, 0)).ToString("O"));
@@ -1347,7 +1344,6 @@ public class GameManager : MonoBehaviour
         totalPlayTime = new TimeSpan(data.totalPlayTimeHours, data.totalPlayTimeMinutes, data.totalPlayTimeSeconds);
         
 
-        GameSessions += 1;
         INCREMENT_GAME20_ACHIEVEMENT();
 
         Debug.Log("Finished loading old data");
@@ -1432,6 +1428,9 @@ public class GameManager : MonoBehaviour
         SetIntArray("WaterUpgradeLevel", upgradeManager.blobStats.WaterResistanceLevel);
         SetIntArray("BlackholeUpgradeLevel", upgradeManager.blobStats.BlackholeResistanceLevel);
 
+        SetBool("BuyFlakyTutorial", interfaceReference.tutorialManager.BuyFlakyTutorialWatched);
+        SetBool("WatchAdsTutorial", interfaceReference.tutorialManager.WatchAdsTutorialWatched);
+        SetBool("EnvironmentTutorial", interfaceReference.tutorialManager.EnvironmentTutorialWatched);
         SetBool("RatedApp", ratedApp);
         SetBool("NotNowPressed", notNowPressed);
 

@@ -92,7 +92,7 @@ public class QuestObject : MonoBehaviour
                             break;
 
                         case RewardType.Flaky:
-                            GameManager.Instance.BlobManager.ActivateBlob(quest.RewardAmount);
+                            GameManager.Instance.BlobManager.MakeAvilable(quest.RewardAmount);
                             break;
 
                         case RewardType.View:

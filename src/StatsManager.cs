@@ -70,7 +70,7 @@ public class StatsManager : ScriptableObject
     public float RocketDurationMultiplier
     { get { return 1f + BaseRocketDurationMultiplier * RocketBonusLevel[SelectedBlobsIndex]; } }
     public int CoinMultiplier
-    { get { return 50000; } }
+    { get { return CoinMultiplierLevel[SelectedBlobsIndex]; } }
     public float WaterResistance
     { get { return BaseWaterResistance * WaterResistanceLevel[SelectedBlobsIndex]; } }
     public float BlackholeResistance
