@@ -82,7 +82,8 @@ namespace UnityEngine
             var button = objects.Where(g => !g.destroyed && g.name == objectName && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled && b.interactable);
             if (button == null) return false;
-            button.onClick.Invoke();
+            try { button.onClick.Invoke(); }
+            catch (Exception ex) { Debug.LogException(ex); }
             return true;
         }
 

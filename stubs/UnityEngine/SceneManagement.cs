@@ -40,8 +40,12 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() => active;
-        public static void LoadScene(int sceneBuildIndex) => pendingLoad = sceneBuildIndex;
-        public static void LoadScene(string sceneName) => pendingLoad = IndexOf(sceneName);
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            if (EngineHost.phase == EngineHost.Phase.Idle) LoadNow(sceneBuildIndex);
+            else pendingLoad = sceneBuildIndex;
+        }
+        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             if (!EngineHost.scenes.ContainsKey(sceneBuildIndex)) throw new ArgumentException("Scene with build index " + sceneBuildIndex + " couldn't be loaded.");
