@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using AppsFlyerSDK;
 
 /// <summary>
 /// Skin shop: builds a button per blob, shows the selected skin's stats, and unlocks skins with

@@ -2,17 +2,15 @@
 using System.Collections.Generic;
 using System.Linq;
 
-// Declared in the global namespace so that both the bare calls and the callers that import AppsFlyerSDK reach the one class.
-public static class AppsFlyer
-{
-    public static readonly List<string> Events = new List<string>();
-
-    public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
-    {
-        UnityEngine.Analytics.Analytics.Record(Events, "AppsFlyer", eventName, eventValues.Select(p => p.Key + "=" + p.Value));
-    }
-}
-
 namespace AppsFlyerSDK
 {
+    public static class AppsFlyer
+    {
+        public static readonly List<string> Events = new List<string>();
+
+        public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+        {
+            UnityEngine.Analytics.Analytics.Record(Events, "AppsFlyer", eventName, eventValues.Select(p => p.Key + "=" + p.Value));
+        }
+    }
 }

@@ -4,16 +4,19 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+using VoxelBusters.NativePlugins;
+
+// The binding is global: RateUsPopup calls it without importing the plugin's namespace.
+public static class NPBinding
+{
+    public static Sharing Sharing { get; } = new Sharing();
+    public static UserInterface UI { get; } = new UserInterface();
+    public static NotificationService NotificationService { get; } = new NotificationService();
+    public static Utility Utility { get; } = new Utility();
+}
+
 namespace VoxelBusters.NativePlugins
 {
-    public static class NPBinding
-    {
-        public static Sharing Sharing { get; } = new Sharing();
-        public static UserInterface UI { get; } = new UserInterface();
-        public static NotificationService NotificationService { get; } = new NotificationService();
-        public static Utility Utility { get; } = new Utility();
-    }
-
     public enum eShareResult { CLOSED }
 
     public class ShareSheet
