@@ -1470,7 +1470,7 @@ public class MainInterfaceManager : MonoBehaviour {
 
 	private IEnumerator OnScreenMessageCoroutine(string key, string message, float time) {
 		var animation = OnScreenMessage.GetComponent<Animation>();
-		var uiText = OnScreenMessage.GetComponentInChildren<UILocalization>();
+		var uiText = OnScreenMessage.GetComponentInChildren<UILocalization>(true);
 		OnScreenMessage.SetActive(true);
 		if (key != null) {
 			uiText.Key = key;
