@@ -19,7 +19,7 @@ public static class Program
         EngineHost.RegisterScene(1, "Main", MainScene.Build);
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         EngineHost.RunFrames(10);
-        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, key escape, screen, quit");
+        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -42,6 +42,10 @@ public static class Program
                         break;
                     case "swipe":
                         EngineHost.Swipe(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
+                        break;
+                    case "slider":
+                        EngineHost.Find(words[1]).GetComponent<UnityEngine.UI.Slider>().value = Number(words[2]);
+                        EngineHost.RunFrames(1);
                         break;
                     case "key":
                         if (words[1].ToLowerInvariant() != "escape") throw new ArgumentException("only escape");
