@@ -13,9 +13,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using com.flurry.android;
 using AppsFlyerSDK;
-using Stores;
 using VoxelBusters.NativePlugins;
  
 #if UNITY_PURCHASING
@@ -523,6 +521,7 @@ public class GameManager : MonoBehaviour
     public void ReachedFinish()
     {
         interfaceReference.SwitchCoinDisplay(true);
+        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
         if (CurrentLevel >= lastUncompleteLevel)
         {
             lastUncompleteLevel = CurrentLevel + 1;
@@ -609,8 +608,6 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
-        
         if (CurrentLevel < BlockManager.Instance.levelManager.Levels.Count - 1)
         {
             nextLevelReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel + 1, lastUncompleteLevel);
@@ -635,7 +632,6 @@ public class GameManager : MonoBehaviour
     {
         interfaceReference.CoinAnimation.gameObject.SetActive(true);
         interfaceReference.CoinAnimation.Play("CoinsAnimationNextLevel");
-        currentReward = BlockManager.Instance.levelManager.GetReward(CurrentLevel, lastUncompleteLevel);
         playStartTime = Time.time - playStartTime;
         PerTryInfo.SecondsInMidAir = playStartTime;
         PerTryInfo.Distance = blob.ReachedHeight;
@@ -653,7 +649,6 @@ public class GameManager : MonoBehaviour
         {
             finishedQuests = new Queue<IQuest>();
         }
-        TotalFlamesCollected += PerTryInfo.Flames;
         List<IQuest> quests = questManager.UpdateProgress(TargetType.CollectXFlames, PerTryInfo.Flames);
         for (int i = 0; i < quests.Count; i++)
         {
@@ -889,7 +884,7 @@ public class GameManager : MonoBehaviour
                 Destroy(obj[i].gameObject);
             }
         }
-        if (spawnedBlob != null)
+        if (spawnedBlob != null && spawnedBlob.activeSelf)
         {
             if (blob != null)
             {
@@ -1076,7 +1071,7 @@ public class GameManager : MonoBehaviour
             LoadedTheGameSuccessfully = true;
 
             Text text = gameObject.AddComponent<Text>();
-            SunCubeStudio.Localization.UILocalization localization = gameObject.AddComponent<SunCubeStudio.Localization.UILocalization>();
+            ZaldeTra.Localization.UILocalization localization = gameObject.AddComponent<ZaldeTra.Localization.UILocalization>();
             localization.Key = "UI/Notification/Title";
             localization.OnChangeLocalization();
             string title = localization.UiText.text;
@@ -1239,6 +1234,7 @@ public class GameManager : MonoBehaviour
         GAME20 = GetBool("GAME20");
         SHARE = GetBool("SHARE");
         GameSessions = GetInt("GameSessions");
+        ChestsFound = GetInt("ChestsFound");
 
         totalPlayTime = new TimeSpan(GetInt("TotalPlayTimeHours"), GetInt("TotalPlayTimeMinutes"), GetInt("TotalPlayTimeSeconds"));
 
@@ -1250,7 +1246,6 @@ public class GameManager : MonoBehaviour
         ratedApp = GetBool("RatedApp");
         notNowPressed = GetBool("NotNowPressed");
 
-        GameSessions++;
         INCREMENT_GAME20_ACHIEVEMENT();
 
         string DailyQuestString = PlayerPrefs.GetString(DailyQuestDateString, (DateTime.Now - new TimeSpan(1, 0, 1, 0)).ToString("O"));
@@ -1349,7 +1344,6 @@ public class GameManager : MonoBehaviour
         totalPlayTime = new TimeSpan(data.totalPlayTimeHours, data.totalPlayTimeMinutes, data.totalPlayTimeSeconds);
         
 
-        GameSessions += 1;
         INCREMENT_GAME20_ACHIEVEMENT();
 
         Debug.Log("Finished loading old data");
@@ -1434,6 +1428,9 @@ public class GameManager : MonoBehaviour
         SetIntArray("WaterUpgradeLevel", upgradeManager.blobStats.WaterResistanceLevel);
         SetIntArray("BlackholeUpgradeLevel", upgradeManager.blobStats.BlackholeResistanceLevel);
 
+        SetBool("BuyFlakyTutorial", interfaceReference.tutorialManager.BuyFlakyTutorialWatched);
+        SetBool("WatchAdsTutorial", interfaceReference.tutorialManager.WatchAdsTutorialWatched);
+        SetBool("EnvironmentTutorial", interfaceReference.tutorialManager.EnvironmentTutorialWatched);
         SetBool("RatedApp", ratedApp);
         SetBool("NotNowPressed", notNowPressed);
 
@@ -1926,4 +1923,27 @@ public class GameManager : MonoBehaviour
     }
     #endregion
 
+}
+
+public class BotManager : MonoBehaviour
+{
+}
+
+/// <summary>
+/// Binds the saved SaveData and GameData type names, whatever assembly wrote them, to this build's types.
+/// </summary>
+public sealed class VersionDeserializationBinder : SerializationBinder
+{
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        if (typeName == typeof(SaveData).FullName)
+        {
+            return typeof(SaveData);
+        }
+        if (typeName == typeof(GameData).FullName)
+        {
+            return typeof(GameData);
+        }
+        return null;
+    }
 }
