@@ -82,7 +82,8 @@ namespace UnityEngine
             var button = objects.Where(g => !g.destroyed && g.name == objectName && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled && b.interactable);
             if (button == null) return false;
-            button.onClick.Invoke();
+            try { button.onClick.Invoke(); }
+            catch (Exception ex) { Debug.LogException(ex); }
             return true;
         }
 
@@ -419,7 +420,7 @@ namespace UnityEngine
                 bool stub = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
                     if (!stub && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     if (CopyValue(f.GetValue(src), map, stub, depth, out var v)) f.SetValue(dst, v);
                 }
