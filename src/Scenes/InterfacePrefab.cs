@@ -152,9 +152,9 @@ public static partial class MainScene
         skins.blobButtonPrefab = UiButton(null, "SkinButton").gameObject;
         var button = skins.blobButtonPrefab.transform;
         UiImage(button, "sprite");
-        UiText(button, "cost");
-        UiText(button, "moneyCost");
-        UiText(UiNode(button, "ads").transform, "adsCount");
+        UiText(button, "cost").gameObject.SetActive(false);
+        UiText(button, "moneyCost").gameObject.SetActive(false);
+        UiText(UiNode(button, "ads", false).transform, "adsCount");
         UiCloneNames(button.gameObject, "Skin ", 0, 12);
 
         skins.border = UiNode(s, "SkinBorder").transform;
@@ -302,16 +302,16 @@ public static partial class MainScene
     {
         var row = UiNode(parent, name).AddComponent<QuestObject>();
         var t = row.transform;
-        row.InfoIcon = UiImage(t, "Icon");
-        row.Description = UiText(t, "Description", "", "").GetComponent<UILocalization>();
-        row.RewardIcon = UiImage(t, "RewardIcon");
-        row.RewardAmountText = UiText(t, "Reward");
-        row.ProgressBar = UiSlider(t, "Progress", 1, 0);
-        row.CurrentProgress = UiText(t, "Current");
-        row.TargetProgress = UiText(t, "Target");
+        row.InfoIcon = UiImage(t, "QuestIcon");
+        row.Description = UiText(t, "QuestText", "", "").GetComponent<UILocalization>();
+        row.RewardIcon = UiImage(t, "QuestRewardIcon");
+        row.RewardAmountText = UiText(t, "QuestReward");
+        row.ProgressBar = UiSlider(t, "QuestProgress", 1, 0);
+        row.CurrentProgress = UiText(t, "QuestCurrent");
+        row.TargetProgress = UiText(t, "QuestTarget");
         row.GetRewardButton = UiButton(t, claim);
         row.GetRewardButton.gameObject.SetActive(false);
-        row.FinishedQuestBlock = UiText(t, "Done", "", "UI/Quests/Done").gameObject;
+        row.FinishedQuestBlock = UiText(t, "QuestDone", "", "UI/Quests/Done").gameObject;
         row.FinishedQuestBlock.SetActive(false);
         return row;
     }
@@ -348,8 +348,8 @@ public static partial class MainScene
         UiText(end, "EndCoinsLabel", "", "UI/EndLevel/Coins");
         mim.EndlevelCoinsText = UiText(end, "EndCoins");
         mim.EndlessInfoObject = UiNode(end, "EndlessInfo");
-        mim.PlayersLiePercent = UiText(mim.EndlessInfoObject.transform, "PlayersPercent");
         UiText(mim.EndlessInfoObject.transform, "PlayersLabel", "", "UI/EndLevel/Players");
+        mim.PlayersLiePercent = UiText(mim.EndlessInfoObject.transform, "PlayersPercent");
         mim.TipText = (RectTransform)UiText(end, "Tip", "", "UI/EndLevel/Tip").transform;
         UiButton(end, "Retry", mim.RestartButton);
         UiButton(end, "EndHome", mim.PressHomeButton);
@@ -440,6 +440,7 @@ public static partial class MainScene
         var quest = UiQuestRow(null, "FinishedQuest", "FinishedQuestClaim");
         var hide = UiClips(quest.gameObject, ("ShowFinishedQuest", null), ("HideFinishedQuest", "AnimationCallback")).GetClip("HideFinishedQuest");
         hide.AddEvent(new AnimationEvent { time = 0.3f, functionName = "Deactivate" });
+        quest.gameObject.AddComponent<InterfaceAnimationEventReciever>();
         return quest.gameObject;
     }
 
@@ -550,8 +551,7 @@ public static partial class MainScene
             {
                 clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = endEvent });
             }
-            if ((endEvent == "Deactivate" || endEvent == "FinishedPopingUpFinishLevel" || name == "HideFinishedQuest")
-                && target.GetComponent<InterfaceAnimationEventReciever>() == null)
+            if ((endEvent == "Deactivate" || endEvent == "FinishedPopingUpFinishLevel") && target.GetComponent<InterfaceAnimationEventReciever>() == null)
             {
                 target.AddComponent<InterfaceAnimationEventReciever>();
             }
