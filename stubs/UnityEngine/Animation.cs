@@ -34,36 +34,27 @@ namespace UnityEngine
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => curves.Add(curve);
     }
 
-    public sealed class AnimationState
-    {
-        public AnimationClip clip { get; internal set; }
-        public string name { get; internal set; }
-        public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
-        public float length => clip.length;
-        internal bool begun;
-    }
-
-    public sealed class Animation : Behaviour, IEnumerable<AnimationState>
+    public sealed class Animation : Behaviour
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
         public WrapMode wrapMode;
         [SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
         [SerializeField] List<string> clipNames = new List<string>();
-        [NonSerialized] AnimationState current;
+        [NonSerialized] State current;
+
+        sealed class State
+        {
+            public AnimationClip clip;
+            public string name;
+            public float time;
+            public WrapMode wrapMode;
+            public bool begun;
+        }
 
         public bool isPlaying => current != null;
         public bool IsPlaying(string name) => current != null && current.name == name;
         public AnimationClip GetClip(string name) { int i = clipNames.IndexOf(name); return i < 0 ? null : clips[i]; }
-        public int GetClipCount() => clips.Count;
-        public AnimationState this[string name]
-        {
-            get { var c = GetClip(name); return c == null ? null : current != null && current.name == name ? current : new AnimationState { clip = c, name = name, wrapMode = c.wrapMode }; }
-        }
-        public IEnumerator<AnimationState> GetEnumerator() => clipNames.Select(n => this[n]).GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -71,11 +62,6 @@ namespace UnityEngine
             if (i >= 0) clips[i] = clip;
             else { clips.Add(clip); clipNames.Add(newName); }
             if (this.clip == null) this.clip = clip;
-        }
-        public void RemoveClip(string clipName)
-        {
-            int i = clipNames.IndexOf(clipName);
-            if (i >= 0) { clips.RemoveAt(i); clipNames.RemoveAt(i); }
         }
 
         public bool Play()
@@ -94,11 +80,10 @@ namespace UnityEngine
             }
             if (!gameObject.activeInHierarchy || !enabled) return false;
             if (IsPlaying(animation)) return true;
-            current = new AnimationState { clip = c, name = animation, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+            current = new State { clip = c, name = animation, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
             return true;
         }
         public void Stop() => current = null;
-        public void Stop(string name) { if (IsPlaying(name)) current = null; }
 
         internal override void EngineEnable() { if (playAutomatically && clip != null) Play(); }
         internal override void EngineDisable() => current = null;
@@ -107,7 +92,7 @@ namespace UnityEngine
         {
             if (current == null || destroyed || !enabledCalled) return;
             var s = current;
-            float len = s.length, from = s.begun ? s.time : -1f, to = s.time + dt * s.speed;
+            float len = s.clip.length, from = s.begun ? s.time : -1f, to = s.time + dt;
             s.begun = true;
             s.time = to;
             bool loop = s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong;

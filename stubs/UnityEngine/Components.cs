@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
         public float aspect => (float)Screen.width / Screen.height;
 
         public static Camera main => EngineHost.live.OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabledCalled && c.CompareTag("MainCamera"));
@@ -28,27 +27,19 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+            new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
     }
 
     public class Shader : Object
@@ -61,12 +52,11 @@ namespace UnityEngine
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Shader shader;
-        public Color color = Color.white;
 
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
-            shader = source.shader; color = source.color;
+            shader = source.shader;
             vectors = new Dictionary<string, Vector4>(source.vectors);
             floats = new Dictionary<string, float>(source.floats);
         }
@@ -74,7 +64,6 @@ namespace UnityEngine
         public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetColor(string name, Color value) => vectors[name] = new Vector4(value.r, value.g, value.b, value.a);
     }
 
     public class Mesh : Object
@@ -93,7 +82,6 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public Material sharedMaterial;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public int sortingLayerID;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material material
@@ -106,7 +94,6 @@ namespace UnityEngine
             set { sharedMaterial = value; ownMaterial = false; }
         }
         [NonSerialized] bool ownMaterial;
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public class SpriteRenderer : Renderer
@@ -115,14 +102,12 @@ namespace UnityEngine
         public Color color = Color.white;
         public SpriteDrawMode drawMode;
         public SpriteMaskInteraction maskInteraction;
-        public bool flipX, flipY;
         Vector2 tiledSize = Vector2.one;
         public Vector2 size
         {
             get => drawMode == SpriteDrawMode.Simple && sprite != null ? (Vector2)sprite.bounds.size : tiledSize;
             set => tiledSize = value;
         }
-        public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
     }
 
     public class SpriteMask : Renderer
@@ -136,14 +121,10 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    public enum LightType { Spot, Directional, Point }
-
     public class Light : Behaviour
     {
         public float intensity = 1f;
         public Color color = Color.white;
-        public float range = 10f;
-        public LightType type = LightType.Point;
     }
 
     public class AudioClip : Object
@@ -158,22 +139,17 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         [NonSerialized] float playUntil = -1f;
         [NonSerialized] internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 
         public bool isPlaying => playUntil >= 0 && Time.unscaledTime <= playUntil;
-        public void Play() => playUntil = loop ? float.MaxValue : Time.unscaledTime + (clip != null ? clip.length : 0f);
+        public void Play() => playUntil = Time.unscaledTime + (clip != null ? clip.length : 0f);
         public void Stop() => playUntil = -1f;
-        public void Pause() => playUntil = -1f;
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
             oneShots.Add(clip);
             playUntil = Math.Max(playUntil, Time.unscaledTime + (clip != null ? clip.length : 0f));
         }
-        internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
         internal override void EngineDisable() => Stop();
     }
 
@@ -203,16 +179,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public float speed = 1f;
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters.Remove(name);
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void Play(string stateName) => parameters["state:" + stateName] = true;
     }
 }

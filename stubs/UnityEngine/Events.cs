@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -16,7 +15,6 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> runtime = new List<Delegate>();
 
         public void RemoveAllListeners() => runtime.Clear();
-        public int GetPersistentEventCount() => persistent.Count;
         protected IEnumerable<Delegate> Calls() => persistent.Concat(runtime).ToList();
 
         internal UnityEventBase CloneFor(Dictionary<object, object> map)

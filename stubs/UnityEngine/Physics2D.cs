@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public struct LayerMask
     {
@@ -15,7 +14,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
     }
@@ -30,35 +28,28 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
         public float gravityScale = 1f;
-        public float angularVelocity;
         public bool freezeRotation;
-        public RigidbodyType2D bodyType;
+        public bool isKinematic;
         [NonSerialized] bool sleeping;
         Vector2 vel;
         [NonSerialized] Vector2 force;
 
         public Vector2 velocity { get => vel; set { vel = value; if (value != Vector2.zero) sleeping = false; } }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void Sleep() { sleeping = true; vel = Vector2.zero; angularVelocity = 0; }
+        public void Sleep() { sleeping = true; vel = Vector2.zero; }
         public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
-        public bool IsAwake() => !sleeping;
         public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
+            if (isKinematic) return;
             sleeping = false;
             if (mode == ForceMode2D.Impulse) vel += f / mass;
             else force += f;
         }
-        public void MovePosition(Vector2 p) => position = p;
 
         internal void Simulate(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static || sleeping) { force = Vector2.zero; return; }
-            if (bodyType == RigidbodyType2D.Dynamic)
+            if (sleeping) { force = Vector2.zero; return; }
+            if (!isKinematic)
             {
                 vel += (Physics2D.gravity * gravityScale + force / mass) * dt;
                 vel *= 1f / (1f + dt * drag);
@@ -78,30 +69,33 @@ namespace UnityEngine
         internal bool Live => !destroyed && enabledCalled && gameObject.activeInHierarchy;
         internal Vector2 Center => transform.TransformPoint(offset);
         internal abstract Vector2 HalfExtents { get; }
-        public Bounds bounds => new Bounds(Center, HalfExtents * 2f);
 
-        internal bool Overlaps(Collider2D o)
+        internal struct Shape
         {
-            if (this is CircleCollider2D a && o is CircleCollider2D b)
-                return (a.Center - b.Center).magnitude <= a.WorldRadius + b.WorldRadius;
-            if (this is CircleCollider2D c1) return CircleBox(c1, o);
-            if (o is CircleCollider2D c2) return CircleBox(c2, this);
-            return bounds.Intersects(o.bounds);
+            public Vector2 center, half;
+            public float radius;
+            public bool circle;
         }
-        static bool CircleBox(CircleCollider2D c, Collider2D box)
+        internal Shape GetShape() => new Shape { center = Center, half = HalfExtents, radius = (this as CircleCollider2D)?.WorldRadius ?? 0, circle = this is CircleCollider2D };
+
+        internal static bool Overlaps(Shape a, Shape b)
         {
-            Vector2 p = c.Center, min = box.bounds.min, max = box.bounds.max;
-            var nearest = new Vector2(Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y));
-            return (p - nearest).magnitude <= c.WorldRadius;
+            if (a.circle && b.circle) return (a.center - b.center).magnitude <= a.radius + b.radius;
+            if (b.circle) (a, b) = (b, a);
+            if (a.circle)
+            {
+                Vector2 p = a.center, min = b.center - b.half, max = b.center + b.half;
+                var nearest = new Vector2(Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y));
+                return (p - nearest).magnitude <= a.radius;
+            }
+            return Math.Abs(a.center.x - b.center.x) <= a.half.x + b.half.x && Math.Abs(a.center.y - b.center.y) <= a.half.y + b.half.y;
         }
 
-        public bool IsTouchingLayers(int layerMask = -1) =>
-            Live && Physics2D.Colliders().Any(o => o != this && (layerMask & (1 << o.gameObject.layer)) != 0 && Overlaps(o));
-        public bool IsTouching(Collider2D other) => Live && other != null && other.Live && Overlaps(other);
-        public bool OverlapPoint(Vector2 point)
+        public bool IsTouchingLayers(int layerMask = -1)
         {
-            var b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
+            if (!Live) return false;
+            var me = GetShape();
+            return Physics2D.Colliders().Any(o => o != this && (layerMask & (1 << o.gameObject.layer)) != 0 && Overlaps(me, o.GetShape()));
         }
     }
 
@@ -114,7 +108,7 @@ namespace UnityEngine
             {
                 var s = transform.lossyScale;
                 float hx = Math.Abs(size.x * s.x) / 2, hy = Math.Abs(size.y * s.y) / 2;
-                float a = transform.eulerAngles.z * Mathf.Deg2Rad, cos = Math.Abs(Mathf.Cos(a)), sin = Math.Abs(Mathf.Sin(a));
+                float a = transform.eulerAngles.z * Mathf.Deg2Rad, cos = Math.Abs((float)Math.Cos(a)), sin = Math.Abs(Mathf.Sin(a));
                 return new Vector2(cos * hx + sin * hy, sin * hx + cos * hy);
             }
         }
@@ -141,14 +135,14 @@ namespace UnityEngine
 
             var cols = Colliders().ToList();
             var bodies = cols.Select(c => c.attachedRigidbody).ToList();
+            var shapes = cols.Select(c => c.GetShape()).ToList();
             var now = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
-                    var (a, b) = (cols[i], cols[j]);
-                    if (!a.isTrigger && !b.isTrigger) continue;
+                    if (!cols[i].isTrigger && !cols[j].isTrigger) continue;
                     if (bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j]) continue;
-                    if (a.Overlaps(b)) now.Add((a, b));
+                    if (Collider2D.Overlaps(shapes[i], shapes[j])) now.Add((cols[i], cols[j]));
                 }
             foreach (var pair in contacts.Keys.Except(now).ToList())
             {

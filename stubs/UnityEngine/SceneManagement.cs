@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         internal static readonly Scene DontDestroy = new Scene { handle = -1, buildIndex = -1, name = "DontDestroyOnLoad" };
 
-        public bool IsValid() => handle != 0;
-        public bool isLoaded => handle != 0;
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
@@ -23,8 +21,6 @@ namespace UnityEngine.SceneManagement
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
@@ -45,7 +41,6 @@ namespace UnityEngine.SceneManagement
             if (EngineHost.phase == EngineHost.Phase.Idle) LoadNow(sceneBuildIndex);
             else pendingLoad = sceneBuildIndex;
         }
-        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             if (!EngineHost.scenes.ContainsKey(sceneBuildIndex)) throw new ArgumentException("Scene with build index " + sceneBuildIndex + " couldn't be loaded.");
@@ -53,9 +48,6 @@ namespace UnityEngine.SceneManagement
             EngineHost.loads.Add(op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
-
-        static int IndexOf(string name) => EngineHost.scenes.First(s => s.Value.name == name).Key;
 
         internal static void Step()
         {
@@ -67,7 +59,6 @@ namespace UnityEngine.SceneManagement
             foreach (var op in EngineHost.loads.ToList())
             {
                 if (op.progress < 0.9f) { op.progress = Math.Min(0.9f, op.progress + 0.3f); continue; }
-                if (!op.allowSceneActivation) continue;
                 EngineHost.loads.Remove(op);
                 LoadNow(op.sceneIndex);
                 op.progress = 1f;
@@ -94,6 +85,5 @@ namespace UnityEngine
         internal int sceneIndex;
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -25,7 +23,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public bool preserveAspect;
         float m_FillAmount = 1f;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }
@@ -47,26 +44,18 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
-        public bool wholeNumbers;
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public float value { get => m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => m_MaxValue == m_MinValue ? 0 : (m_Value - m_MinValue) / (m_MaxValue - m_MinValue);
-            set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * value;
-        }
-        public void SetValueWithoutNotify(float input) => Set(input, false);
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
+        public float value { get => m_Value; set => Set(value); }
 
-        void Set(float input, bool notify)
+        void Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (wholeNumbers) v = Mathf.Round(v);
             if (v == m_Value) return;
             m_Value = v;
-            if (notify) onValueChanged.Invoke(v);
+            onValueChanged.Invoke(v);
         }
     }
 
@@ -86,6 +75,5 @@ namespace UnityEngine.UI
         }
         public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
         public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
-        public void StopMovement() => velocity = Vector2.zero;
     }
 }
