@@ -11,7 +11,7 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float aspect => (float)Screen.width / Screen.height;
 
-        public static Camera main => EngineHost.live.OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabledCalled && c.CompareTag("MainCamera"));
+        public static Camera main => EngineHost.live.OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {

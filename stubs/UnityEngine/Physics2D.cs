@@ -95,7 +95,9 @@ namespace UnityEngine
         {
             if (!Live) return false;
             var me = GetShape();
-            return Physics2D.Colliders().Any(o => o != this && (layerMask & (1 << o.gameObject.layer)) != 0 && Overlaps(me, o.GetShape()));
+            var body = attachedRigidbody;
+            return Physics2D.Colliders().Any(o => o != this && (layerMask & (1 << o.gameObject.layer)) != 0
+                && Physics2D.CanTouch(body, o.attachedRigidbody) && Overlaps(me, o.GetShape()));
         }
     }
 
@@ -141,7 +143,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     if (!cols[i].isTrigger && !cols[j].isTrigger) continue;
-                    if (bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j]) continue;
+                    if (!CanTouch(bodies[i], bodies[j])) continue;
                     if (Collider2D.Overlaps(shapes[i], shapes[j])) now.Add((cols[i], cols[j]));
                 }
             foreach (var pair in contacts.Keys.Except(now).ToList())
@@ -156,6 +158,8 @@ namespace UnityEngine
                 Notify(pair.Item1, pair.Item2, stay ? "OnTriggerStay2D" : "OnTriggerEnter2D");
             }
         }
+
+        internal static bool CanTouch(Rigidbody2D a, Rigidbody2D b) => (a != null || b != null) && a != b;
 
         static void Notify(Collider2D a, Collider2D b, string message)
         {
