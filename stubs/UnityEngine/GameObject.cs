@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject: components, activation, tags and layers.
+// Stand-in for UnityEngine.GameObject, Component, Behaviour and MonoBehaviour: components, activation, tags and messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
