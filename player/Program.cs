@@ -1,6 +1,7 @@
 // The console host: plays the engine's part for the game (see README).
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -19,7 +20,7 @@ public static class Program
         EngineHost.RegisterScene(1, "Main", MainScene.Build);
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         EngineHost.RunFrames(10);
-        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
+        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, world, place X Y, quit");
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -58,6 +59,13 @@ public static class Program
                             Console.WriteLine(screenLine);
                         }
                         break;
+                    case "world":
+                        DescribeWorld();
+                        break;
+                    case "place":
+                        GameManager.Instance.blob.transform.position = new Vector3(Number(words[1]), Number(words[2]), 0);
+                        EngineHost.RunFrames(1);
+                        break;
                     default:
                         Console.WriteLine("unknown command: " + words[0]);
                         break;
@@ -68,6 +76,38 @@ public static class Program
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
             }
         }
+    }
+
+    /// <summary>The world the screen does not show: the blob, the live sections and what is in them, the try's counters.</summary>
+    static void DescribeWorld()
+    {
+        var blob = GameManager.Instance?.blob;
+        if (blob == null || !blob.gameObject.activeInHierarchy)
+        {
+            Console.WriteLine("blob: none");
+        }
+        else
+        {
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "blob: ({0:0.00}, {1:0.00}) velocity ({2:0.00}, {3:0.00}) fuel {4:0.000} timeScale {5:0.00}{6}",
+                blob.transform.position.x, blob.transform.position.y, blob.rBody.velocity.x, blob.rBody.velocity.y, blob.CurrentMass, Time.timeScale,
+                blob.transform.parent != null ? " on " + blob.transform.parent.name : ""));
+        }
+        foreach (var block in UnityEngine.Object.FindObjectsOfType<AdaptiveBlock>().OrderBy(b => b.transform.position.y))
+        {
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "section {0} at {1:0.00}", block.name, block.transform.position.y));
+            foreach (Transform item in block.GetComponentsInChildren<Transform>())
+            {
+                var go = item.gameObject;
+                if (go.CompareTag("Bonus") || go.CompareTag("Boost") || go.GetComponent<CustomPlatform>() || go.GetComponent<Teleport>() || go.GetComponent<TeleportReciever>())
+                {
+                    var platform = go.GetComponent<CustomPlatform>();
+                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} at ({1:0.00}, {2:0.00})",
+                        platform != null ? platform.platformType + " platform" : go.name, item.position.x, item.position.y));
+                }
+            }
+        }
+        Console.WriteLine("try: coins " + PerTryInfo.Coins + ", flames " + PerTryInfo.Flames + ", rockets " + PerTryInfo.Rockets + ", magnets " + PerTryInfo.Magnets
+            + ", breaks " + PerTryInfo.Breaks + ", sticky " + PerTryInfo.StickyPlatforms + ", bounces " + PerTryInfo.Bouncies + ", teleports " + PerTryInfo.Teleports);
     }
 
     static float Number(string text)

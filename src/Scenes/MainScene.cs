@@ -221,6 +221,9 @@ public static partial class MainScene
         kit.platform = Tile(name + "Platform", null, Vector3.zero, new Vector2(2.5f, 0.5f));
         kit.platform.tag = PlatformTag;
         kit.platform.AddComponent<BoxCollider2D>().size = new Vector2(2.5f, 0.5f);
+        var platformTrigger = kit.platform.AddComponent<BoxCollider2D>();
+        platformTrigger.size = new Vector2(2.5f, 0.8f);
+        platformTrigger.isTrigger = true;
         kit.wall = Tile(name + "Wall", null, Vector3.zero, new Vector2(kit.wallSizeX, 11.5f));
         kit.wall.tag = WallTag;
         kit.wall.AddComponent<BoxCollider2D>().size = new Vector2(kit.wallSizeX, 11.5f);

@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>An endless try, with the blob placed by its transform to reach a spot fast.</summary>
+public abstract class RunTestBase : GameTestBase
+{
+    protected BlobBehaviour Blob => GM.blob;
+
+    protected void Play()
+    {
+        StartGame();
+        Click("Play");
+        Frames(10);
+    }
+
+    protected void Place(Vector3 position)
+    {
+        Blob.transform.position = position;
+        Blob.rBody.velocity = Vector2.zero;
+        Frames(2);
+    }
+
+    protected static GameObject Live(string name) =>
+        Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+
+    protected static CustomPlatform Platform(PlatformType type) =>
+        Object.FindObjectsOfType<CustomPlatform>().FirstOrDefault(p => p.platformType == type && p.GetComponents<Collider2D>().Length > 0);
+
+    /// <summary>
+    /// Puts the blob just above its section, on the left where no pickup or platform lies, so the
+    /// section it leaves spawns the next one; until find answers.
+    /// </summary>
+    protected T Climb<T>(Func<T> find) where T : class
+    {
+        for (int i = 0; i < 60; i++)
+        {
+            T found = find();
+            if (found != null)
+            {
+                return found;
+            }
+            var section = Object.FindObjectsOfType<AdaptiveBlock>().Where(b => b.transform.position.y <= Blob.transform.position.y + 5.75f)
+                .OrderBy(b => b.transform.position.y).Last();
+            Place(new Vector3(-2.9f, section.transform.position.y + 6.3f, 0));
+        }
+        throw new Xunit.Sdk.XunitException("not found while climbing");
+    }
+}
+
+public class RunTests : RunTestBase
+{
+    [Fact]
+    public void PickupsPayCoinsAndFuelAndSectionsFollowTheBlob()
+    {
+        Play();
+        var stats = GM.bonusManager.blobStats;
+        var coin = Live("Coin(Clone)");
+        Place(coin.transform.position);
+        Assert.False(coin.activeSelf);
+        Assert.Equal(Blob.CoinMultiplier + stats.CoinMultiplier, PerTryInfo.Coins);
+        Assert.Equal(PerTryInfo.Coins.ToString(), UI.PerTryCoins.text.Trim());
+        Assert.NotNull(Live("CoinParticles(Clone)"));
+
+        var fuel = Climb(() => Live("MassBonus(Clone)"));
+        float mass = Blob.CurrentMass;
+        Place(fuel.transform.position);
+        Assert.Equal(mass + stats.MassMultiplier * GM.bonusManager.FuelMass, Blob.CurrentMass, 3);
+        Assert.Equal(1, PerTryInfo.Flames);
+
+        var first = Object.FindObjectsOfType<AdaptiveBlock>().OrderBy(b => b.transform.position.y).First();
+        float top = Object.FindObjectsOfType<AdaptiveBlock>().Max(b => b.transform.position.y);
+        Climb(() => first == null ? first : null);
+        Assert.True(Object.FindObjectsOfType<AdaptiveBlock>().Max(b => b.transform.position.y) > top);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BonusesSlowTimeLaunchTheRocketAndPullCoins()
+    {
+        Play();
+        GM.bonusManager.MinimumSpawnChance = GM.bonusManager.CurrentSpawnClamp = 101;
+        var magnet = Climb(() => Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "Magnet(Clone)"
+            && SideCoin(t.position) != null));
+        var sideCoin = SideCoin(magnet.position);
+        Place(magnet.position);
+        Frames(40);
+        Assert.Equal(1, PerTryInfo.Magnets);
+        Assert.False(sideCoin.activeSelf);
+
+        var slowMo = Climb(() => Live("SlowMo(Clone)"));
+        Place(slowMo.transform.position);
+        Frames(120);
+        Assert.True(Time.timeScale < 0.25f);
+        Assert.True(Blob.GetComponent<TrailRenderer>().enabled);
+
+        var rocket = Climb(() => Live("Rocket(Clone)"));
+        Place(rocket.transform.position);
+        Frames(10);
+        Assert.Equal(1, PerTryInfo.Rockets);
+        Assert.True(Blob.GetComponent<CircleCollider2D>().isTrigger);
+        Assert.True(Blob.rBody.velocity.y > GM.bonusManager.rocketPower);
+        Assert.Equal(0, Blob.AddMass(-1));
+        Assert.True(Live("MagnetField(Clone)") != null);
+        AssertNoErrors();
+    }
+
+    static GameObject SideCoin(Vector3 bonus) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(c =>
+        c.name == "Coin(Clone)" && Mathf.Abs(Mathf.Abs(c.transform.position.x - bonus.x) - 1) < 0.01f && Mathf.Abs(bonus.y - c.transform.position.y - 1.5f) < 0.01f);
+
+    [Fact]
+    public void ADiamondAbove1000MetersIsPaidOnce()
+    {
+        Play();
+        var section = Object.FindObjectsOfType<AdaptiveBlock>().OrderBy(b => b.transform.position.y).Last();
+        section.transform.position = new Vector3(section.transform.position.x, 10000, 0);
+        Place(new Vector3(-2.9f, 10000, 0));
+        var diamond = Climb(() => Live("Diamond(Clone)"));
+        int wallet = GM.Coins, tryCoins = PerTryInfo.Coins;
+        Place(diamond.transform.position);
+        int paid = Blob.CoinMultiplier + GM.bonusManager.blobStats.CoinMultiplier + (int)Blob.ReachedHeight / 700;
+        Assert.Equal(tryCoins + paid, PerTryInfo.Coins);
+        Assert.Equal(wallet, GM.Coins);
+
+        Click("Home");
+        Assert.Equal(wallet + tryCoins + paid, GM.Coins);
+    }
+
+    [Fact]
+    public void AFlameCountsOnceTowardPyro()
+    {
+        Play();
+        GM.TotalFlamesCollected = 9;
+        Place(Climb(() => Live("MassBonus(Clone)")).transform.position);
+        Assert.Equal(10, GM.TotalFlamesCollected);
+        Assert.True(GM.PYRO1);
+        Click("Home");
+        Assert.Equal(10, GM.TotalFlamesCollected);
+        Assert.False(GM.PYRO2);
+    }
+
+    [Theory]
+    [InlineData(124f, 0, 0)]
+    [InlineData(125f, 0, 1)]
+    [InlineData(300f, 0, 2)]
+    [InlineData(600f, 0, 2)]
+    public void SectionsGetHarderWithHeight(float height, int easiest, int hardest)
+    {
+        StartGame();
+        var blocks = BlockManager.Instance;
+        var picked = Enumerable.Range(1, 60).Select(_ => blocks.GetNextBlock(height)).Where(b => b != blocks.PitStop)
+            .Select(b => b.GetComponent<AdaptiveBlock>().Difficulty).Distinct().ToList();
+        Assert.Equal(easiest, picked.Min());
+        Assert.Equal(hardest, picked.Max());
+    }
+
+    [Fact]
+    public void MediumSectionsStartAtTheirThreshold()
+    {
+        StartGame();
+        BlockManager.Instance.MediumDistanceTreshold = 50;
+        Assert.Contains(Enumerable.Range(1, 15).Select(_ => BlockManager.Instance.GetNextBlock(60)), b => b.GetComponent<AdaptiveBlock>().Difficulty == 1);
+    }
+
+    [Fact]
+    public void APitStopComesSixteenthAndAtEveryMultipleOfSeventeenFrom34()
+    {
+        StartGame();
+        var blocks = BlockManager.Instance;
+        var pitStops = Enumerable.Range(1, 70).Where(_ => blocks.GetNextBlock(0) == blocks.PitStop);
+        Assert.Equal(new[] { 16, 34, 51, 68 }, pitStops);
+    }
+}
