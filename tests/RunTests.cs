@@ -27,12 +27,13 @@ public abstract class RunTestBase : GameTestBase
     protected static GameObject Live(string name) =>
         Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
 
-    protected static CustomPlatform Platform(PlatformType type) =>
-        Object.FindObjectsOfType<CustomPlatform>().FirstOrDefault(p => p.platformType == type && p.GetComponents<Collider2D>().Length > 0);
+    /// <summary>A platform of that type near the blob or above it, far above the dead zone.</summary>
+    protected CustomPlatform Platform(PlatformType type) =>
+        Object.FindObjectsOfType<CustomPlatform>().FirstOrDefault(p => p.platformType == type && p.transform.position.y > Blob.transform.position.y - 6);
 
     /// <summary>
-    /// Puts the blob just above its section, on the left where no pickup or platform lies, so the
-    /// section it leaves spawns the next one; until find answers.
+    /// Puts the blob into the bottom of the next section, on the left where no pickup or platform
+    /// lies, so the section it leaves spawns the one after; until find answers.
     /// </summary>
     protected T Climb<T>(Func<T> find) where T : class
     {
@@ -43,9 +44,9 @@ public abstract class RunTestBase : GameTestBase
             {
                 return found;
             }
-            var section = Object.FindObjectsOfType<AdaptiveBlock>().Where(b => b.transform.position.y <= Blob.transform.position.y + 5.75f)
-                .OrderBy(b => b.transform.position.y).Last();
-            Place(new Vector3(-2.9f, section.transform.position.y + 6.3f, 0));
+            var sections = Object.FindObjectsOfType<AdaptiveBlock>().Select(b => b.transform.position.y).OrderBy(y => y).ToList();
+            float here = sections.Last(y => y <= Blob.transform.position.y + 5.75f);
+            Place(new Vector3(-2.9f, sections.FirstOrDefault(y => y > here, here + 11.5f) - 5.2f, 0));
         }
         throw new Xunit.Sdk.XunitException("not found while climbing");
     }
