@@ -113,6 +113,88 @@ public class RunTests : RunTestBase
         c.name == "Coin(Clone)" && Mathf.Abs(Mathf.Abs(c.transform.position.x - bonus.x) - 1) < 0.01f && Mathf.Abs(bonus.y - c.transform.position.y - 1.5f) < 0.01f);
 
     [Fact]
+    public void OutOfFuelTheLastThrowBlocksInputThenTheBlobDiesInSlowMotion()
+    {
+        Play();
+        Blob.CurrentMass = 0.05f;
+        Swipe(540, 800, 540, 1100);
+        Assert.Equal(0, Blob.CurrentMass);
+        float speed = Blob.rBody.velocity.y;
+        Assert.True(speed > 2);
+        Swipe(540, 800, 540, 1100);
+        Assert.True(Blob.rBody.velocity.y < speed);
+        Assert.Equal(1, Time.timeScale);
+
+        Frames(40);
+        Swipe(540, 800, 540, 1100);
+        Assert.Equal(0.5f, Time.timeScale);
+        Frames(100);
+        Assert.False(UI.EndLevelPopup.activeInHierarchy);
+        Frames(30);
+        Assert.True(UI.EndLevelPopup.activeInHierarchy);
+        Assert.Equal(1, Time.timeScale);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void FuelRegainedInTheSlowMotionCancelsTheDeath()
+    {
+        Play();
+        var fuel = Climb(() => Live("MassBonus(Clone)"));
+        Blob.CurrentMass = 0;
+        Swipe(540, 400, 540, 1200);
+        Frames(50);
+        Swipe(540, 400, 540, 1200);
+        Assert.Equal(0.5f, Time.timeScale);
+        Place(fuel.transform.position);
+        Frames(130);
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(UI.EndLevelPopup.activeInHierarchy);
+        Swipe(540, 400, 540, 1200);
+        Assert.True(Blob.rBody.velocity.y > 5);
+    }
+
+    [Fact]
+    public void AChestOpensTheRefillPopupAndPays75TimesItsCounter()
+    {
+        Play();
+        var chest = Climb(() => Object.FindObjectOfType<Chest>());
+        float mass = Blob.CurrentMass;
+        int coins = PerTryInfo.Coins;
+        Place(chest.transform.position);
+        Assert.True(UI.RefillPopup.activeInHierarchy);
+        Assert.False(Blob.enabled);
+        Click("RefillAd");
+        Assert.True(Blob.enabled);
+        Assert.Equal(mass + Blob.BaseMass, Blob.CurrentMass, 3);
+        Assert.Equal(coins + 75, PerTryInfo.Coins);
+        Assert.Equal("+75", Text("Message").Trim());
+        var spot = new Vector3(-2.9f, chest.transform.position.y, 0);
+        int burst = 0;
+        for (int i = 0; i < 120; i++, Frames(1))
+        {
+            burst = Math.Max(burst, Object.FindObjectsOfType<ChestCoin>().Length);
+            if (i % 20 == 0)
+            {
+                Place(spot);
+            }
+        }
+        Assert.Equal(30, burst);
+        Assert.True(chest == null);
+        Assert.Equal(1, PerTryInfo.Magnets);
+
+        chest = Climb(() => Object.FindObjectOfType<Chest>());
+        mass = Blob.CurrentMass;
+        coins = PerTryInfo.Coins;
+        Place(chest.transform.position);
+        Click("RefillNo");
+        Assert.Equal(mass, Blob.CurrentMass, 3);
+        Assert.Equal(coins + 150, PerTryInfo.Coins);
+        Assert.False(UI.RefillPopup.activeInHierarchy);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void ADiamondAbove1000MetersIsPaidOnce()
     {
         Play();
