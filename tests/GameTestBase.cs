@@ -49,7 +49,7 @@ public abstract class GameTestBase : IDisposable
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 bool unityOrEvent = typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) || typeof(Delegate).IsAssignableFrom(field.FieldType);
-                if (!field.IsLiteral && !field.IsInitOnly && (unityOrEvent || type == typeof(PerTryInfo)))
+                if (!field.IsLiteral && !field.IsInitOnly && (unityOrEvent || type == typeof(PerTryInfo) || type == typeof(ZaldeTra.Localization.LocalizationService)))
                 {
                     field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
                 }
