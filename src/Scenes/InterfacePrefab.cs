@@ -144,6 +144,8 @@ public static partial class MainScene
         var s = mim.SkinsMenu.transform;
         mim.SkinsScroll = skins.SkinRect = UiScroll(s, "SkinsScroll", "SkinPages");
         skins.skinList = new Transform[3];
+        ((RectTransform)skins.SkinRect.transform).sizeDelta = new Vector2(1080, 1000);
+        skins.SkinRect.content.sizeDelta = new Vector2(1080 * skins.skinList.Length, 1000);
         for (int i = 0; i < skins.skinList.Length; i++)
         {
             skins.skinList[i] = UiNode(skins.SkinRect.content, "Page " + (i + 1)).transform;

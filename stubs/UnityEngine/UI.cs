@@ -59,7 +59,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : Behaviour
+    /// <summary>A held drag moves the content with the pointer where it is larger than the view (clamped, no inertia).</summary>
+    public class ScrollRect : MonoBehaviour
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
@@ -75,5 +76,20 @@ namespace UnityEngine.UI
         }
         public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
         public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
+        Vector3 lastPointer;
+
+        void Update()
+        {
+            if (Input.GetMouseButton(0) && !Input.GetMouseButtonDown(0) && content != null)
+            {
+                Vector2 room = content.sizeDelta - ((RectTransform)transform).sizeDelta;
+                Vector2 drag = Input.mousePosition - lastPointer;
+                Vector2 position = m_Normalized;
+                if (horizontal && room.x > 0) position.x = Mathf.Clamp01(position.x - drag.x / room.x);
+                if (vertical && room.y > 0) position.y = Mathf.Clamp01(position.y - drag.y / room.y);
+                normalizedPosition = position;
+            }
+            lastPointer = Input.mousePosition;
+        }
     }
 }
