@@ -59,6 +59,8 @@ public static partial class MainScene
                 NewLevel(3, 200, 2, 3, 4, 0),
                 NewLevel(4, 250, 4, 5, 1, 6),
                 NewLevel(5, 300, 5, 6, 4, 6, 3),
+                NewLevel(6, 350, 1, 4, 2, 5, 0),
+                NewLevel(7, 400, 3, 5, 6, 2, 4, 0),
             };
             return manager;
         }
