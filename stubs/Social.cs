@@ -7,43 +7,57 @@ namespace UnityEngine
 {
     public static class Social
     {
-        static readonly LocalUser user = new LocalUser();
-        static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
-        static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
-
         public static ILocalUser localUser
         {
-            get { return user; }
+            get { return LocalUser.Current(); }
         }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            Achievements[achievementID] = progress;
+            LocalUser.Current().achievements[achievementID] = progress;
             callback(true);
         }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            Scores[board] = score;
+            LocalUser.Current().scores[board] = score;
             callback(true);
         }
 
         public static void ShowAchievementsUI()
         {
-            Debug.Log("Achievements: " + Achievements.Count);
-            foreach (KeyValuePair<string, double> a in Achievements)
+            Dictionary<string, double> achievements = LocalUser.Current().achievements;
+            Debug.Log("Achievements: " + achievements.Count);
+            foreach (KeyValuePair<string, double> a in achievements)
                 Debug.Log(a.Key + " " + a.Value + "%");
         }
 
         public static void ShowLeaderboardUI()
         {
-            Debug.Log("Leaderboards: " + Scores.Count);
-            foreach (KeyValuePair<string, long> s in Scores)
+            Dictionary<string, long> scores = LocalUser.Current().scores;
+            Debug.Log("Leaderboards: " + scores.Count);
+            foreach (KeyValuePair<string, long> s in scores)
                 Debug.Log(s.Key + " " + s.Value);
         }
 
-        class LocalUser : ILocalUser
+        // A hidden object of the running engine, so that a fresh engine starts signed out with nothing reported.
+        class LocalUser : MonoBehaviour, ILocalUser
         {
+            internal readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
+            internal readonly Dictionary<string, long> scores = new Dictionary<string, long>();
+
+            public static LocalUser Current()
+            {
+                LocalUser user = FindObjectOfType<LocalUser>();
+                if (user == null)
+                {
+                    GameObject host = new GameObject("Social");
+                    DontDestroyOnLoad(host);
+                    user = host.AddComponent<LocalUser>();
+                }
+                return user;
+            }
+
             public string id
             {
                 get { return authenticated ? "local" : "0"; }

@@ -11,7 +11,10 @@ public static class NPBinding
 {
     public static Sharing Sharing { get; } = new Sharing();
     public static UserInterface UI { get; } = new UserInterface();
-    public static NotificationService NotificationService { get; } = new NotificationService();
+    public static NotificationService NotificationService
+    {
+        get { return NotificationService.Current(); }
+    }
     public static Utility Utility { get; } = new Utility();
 }
 
@@ -77,12 +80,36 @@ namespace VoxelBusters.NativePlugins
         }
     }
 
-    public class NotificationService
+    // A hidden object of the running engine, so that a fresh engine starts with no notifications and no listeners.
+    public class NotificationService : MonoBehaviour
     {
-        public static event Action<CrossPlatformNotification> DidLaunchWithLocalNotificationEvent;
-        public static event Action<CrossPlatformNotification> DidReceiveLocalNotificationEvent;
+        Action<CrossPlatformNotification> launched;
+
+        public static event Action<CrossPlatformNotification> DidLaunchWithLocalNotificationEvent
+        {
+            add { Current().launched += value; }
+            remove { Current().launched -= value; }
+        }
+
+        public static event Action<CrossPlatformNotification> DidReceiveLocalNotificationEvent
+        {
+            add { }
+            remove { }
+        }
 
         public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
+
+        internal static NotificationService Current()
+        {
+            NotificationService service = FindObjectOfType<NotificationService>();
+            if (service == null)
+            {
+                GameObject host = new GameObject("Notifications");
+                DontDestroyOnLoad(host);
+                service = host.AddComponent<NotificationService>();
+            }
+            return service;
+        }
 
         public void RegisterNotificationTypes(NotificationType types)
         {
@@ -100,7 +127,7 @@ namespace VoxelBusters.NativePlugins
         public void LaunchFrom(string notificationId)
         {
             CrossPlatformNotification notification = Scheduled.Find(n => n.id == notificationId);
-            if (DidLaunchWithLocalNotificationEvent != null) DidLaunchWithLocalNotificationEvent(notification);
+            if (launched != null) launched(notification);
         }
     }
 
