@@ -67,6 +67,11 @@ public static class Program
             {
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
             }
+            if (EngineHost.QuitRequested)
+            {
+                Console.WriteLine("The game quit.");
+                return;
+            }
         }
     }
 
