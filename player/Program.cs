@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -17,8 +18,10 @@ public static class Program
         };
         EngineHost.RegisterScene(0, "Loading", LoadingScene.Build);
         EngineHost.RegisterScene(1, "Main", MainScene.Build);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        EngineHost.RunFrames(10);
+        SceneManager.LoadScene(0);
+        EngineHost.RunFrames(1);
+        string scene = SceneManager.GetActiveScene().name;
+        Console.WriteLine("scene: " + scene);
         Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
 
         string line;
@@ -66,6 +69,11 @@ public static class Program
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
             {
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+            }
+            if (SceneManager.GetActiveScene().name != scene)
+            {
+                scene = SceneManager.GetActiveScene().name;
+                Console.WriteLine("scene: " + scene);
             }
             if (EngineHost.QuitRequested)
             {

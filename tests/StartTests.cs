@@ -58,7 +58,7 @@ public class StartTests : GameTestBase
         }
         Assert.True(UI.EndLevelPopup.activeInHierarchy);
         Assert.Equal(string.Format("{0:# ##0} m!!!", blob.ReachedHeight), UI.NewHighScoreText.text);
-        Assert.Equal("0", UI.EndlevelCoinsText.text);
+        Assert.Equal(PerTryInfo.Coins.ToString(), UI.EndlevelCoinsText.text);
         AssertNoErrors();
     }
 

@@ -50,7 +50,7 @@ public static partial class MainScene
         blocks.transform.SetParent(eventSystem.transform);
         var blockManager = blocks.AddComponent<BlockManager>();
         blockManager.levelManager = levels;
-        AssignLevelPrefabs(blockManager);
+        FillBlockManager(blockManager);
     }
 
     static void CreateCamera()
