@@ -11,7 +11,6 @@ public static partial class MainScene
     const string PlatformTag = "Platform";
     const string WallTag = "Wall";
     const float SectionHeight = 11.5f;
-    const int QuestRewardSkin = 30;
     static Sprite blankSprite;
 
     public static LevelManager CreateLevelManager()
@@ -123,7 +122,7 @@ public static partial class MainScene
                 Quest(TargetType.TeleportXTimes, 2, RewardType.Coins, 200),
                 Quest(TargetType.BreakXPlatforms, 3, RewardType.Coins, 150),
                 Quest(TargetType.CollectXMagnet, 2, RewardType.Coins, 200),
-                Quest(TargetType.CollectXRocket, 2, RewardType.Flaky, QuestRewardSkin),
+                Quest(TargetType.CollectXRocket, 2, RewardType.Flaky, RewardSkin),
                 Quest(TargetType.SpendTimeInMidAir, 60, RewardType.Coins, 250),
                 Quest(TargetType.DieXTimes, 5, RewardType.Coins, 100));
             manager.AllWeeklyQuests = Quests(QuestType.Weekly,
@@ -138,7 +137,7 @@ public static partial class MainScene
             manager.AllPermanentQuests = Quests(QuestType.Permanent,
                 Quest(TargetType.FinishXLevel, 1, RewardType.Coins, 300),
                 Quest(TargetType.FlyXDistance, 500, RewardType.View, 1),
-                Quest(TargetType.CollectXFlames, 50, RewardType.Flaky, QuestRewardSkin),
+                Quest(TargetType.CollectXFlames, 50, RewardType.Flaky, RewardSkin),
                 Quest(TargetType.FinishXLevel, 5, RewardType.View, 2));
             for (int i = 0; i + 1 < manager.AllPermanentQuests.Length; i++)
             {
