@@ -208,7 +208,8 @@ public static partial class MainScene
 
     /// <summary>
     /// The kit's platform and wall prefabs carry the tags of the sections' placeholder sprites
-    /// (AdaptiveBlock.SpawnPrefabOnSprite replaces the placeholders with them).
+    /// (AdaptiveBlock.SpawnPrefabOnSprite replaces the placeholders with them); a platform has a
+    /// solid collider and a trigger one for CustomPlatform.
     /// </summary>
     static EnvironmentKit Kit(Transform parent, string name, GameObject weather)
     {
@@ -220,9 +221,14 @@ public static partial class MainScene
         kit.foreground = Blank(name + "Foreground");
         kit.platform = Tile(name + "Platform", null, Vector3.zero, new Vector2(2.5f, 0.5f));
         kit.platform.tag = PlatformTag;
+        kit.platform.layer = LayerMask.NameToLayer("Solid");
         kit.platform.AddComponent<BoxCollider2D>().size = new Vector2(2.5f, 0.5f);
+        var landing = kit.platform.AddComponent<BoxCollider2D>();
+        landing.size = new Vector2(2.5f, 0.7f);
+        landing.isTrigger = true;
         kit.wall = Tile(name + "Wall", null, Vector3.zero, new Vector2(kit.wallSizeX, 11.5f));
         kit.wall.tag = WallTag;
+        kit.wall.layer = kit.platform.layer;
         kit.wall.AddComponent<BoxCollider2D>().size = new Vector2(kit.wallSizeX, 11.5f);
         kit.weatherParticles = weather;
         return kit;
