@@ -45,7 +45,7 @@ public class StartTests : GameTestBase
         float fuel = blob.CurrentMass;
         float height = blob.transform.position.y;
 
-        Swipe(540, 400, 540, 1200);
+        Swipe(540, 400, 540, 900);
         Frames(20);
         Assert.True(blob.CurrentMass < fuel);
         Assert.True(UI.HealthBar.value < 1);
@@ -57,6 +57,7 @@ public class StartTests : GameTestBase
             Frames(1);
         }
         Assert.True(UI.EndLevelPopup.activeInHierarchy);
+        Assert.False(UI.RefillPopup.activeInHierarchy);
         Assert.Equal(string.Format("{0:# ##0} m!!!", blob.ReachedHeight), UI.NewHighScoreText.text);
         Assert.Equal(PerTryInfo.Coins.ToString(), UI.EndlevelCoinsText.text);
         AssertNoErrors();
