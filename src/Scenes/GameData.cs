@@ -11,7 +11,6 @@ public static partial class MainScene
     const string PlatformTag = "Platform";
     const string WallTag = "Wall";
     const float SectionHeight = 11.5f;
-    const int QuestRewardSkin = 30;
     static Sprite blankSprite;
 
     public static LevelManager CreateLevelManager()
@@ -59,6 +58,8 @@ public static partial class MainScene
                 NewLevel(3, 200, 2, 3, 4, 0),
                 NewLevel(4, 250, 4, 5, 1, 6),
                 NewLevel(5, 300, 5, 6, 4, 6, 3),
+                NewLevel(6, 350, 1, 4, 2, 5, 0),
+                NewLevel(7, 400, 3, 5, 6, 2, 4, 0),
             };
             return manager;
         }
@@ -123,7 +124,7 @@ public static partial class MainScene
                 Quest(TargetType.TeleportXTimes, 2, RewardType.Coins, 200),
                 Quest(TargetType.BreakXPlatforms, 3, RewardType.Coins, 150),
                 Quest(TargetType.CollectXMagnet, 2, RewardType.Coins, 200),
-                Quest(TargetType.CollectXRocket, 2, RewardType.Flaky, QuestRewardSkin),
+                Quest(TargetType.CollectXRocket, 2, RewardType.Flaky, RewardSkin),
                 Quest(TargetType.SpendTimeInMidAir, 60, RewardType.Coins, 250),
                 Quest(TargetType.DieXTimes, 5, RewardType.Coins, 100));
             manager.AllWeeklyQuests = Quests(QuestType.Weekly,
@@ -138,7 +139,7 @@ public static partial class MainScene
             manager.AllPermanentQuests = Quests(QuestType.Permanent,
                 Quest(TargetType.FinishXLevel, 1, RewardType.Coins, 300),
                 Quest(TargetType.FlyXDistance, 500, RewardType.View, 1),
-                Quest(TargetType.CollectXFlames, 50, RewardType.Flaky, QuestRewardSkin),
+                Quest(TargetType.CollectXFlames, 50, RewardType.Flaky, RewardSkin),
                 Quest(TargetType.FinishXLevel, 5, RewardType.View, 2));
             for (int i = 0; i + 1 < manager.AllPermanentQuests.Length; i++)
             {
