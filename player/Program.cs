@@ -22,7 +22,7 @@ public static class Program
         EngineHost.RunFrames(1);
         string scene = SceneManager.GetActiveScene().name;
         Console.WriteLine("scene: " + scene);
-        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
+        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, sprite NAME, quit");
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -54,6 +54,12 @@ public static class Program
                         if (words[1].ToLowerInvariant() != "escape") throw new ArgumentException("only escape");
                         EngineHost.PressKey(KeyCode.Escape);
                         EngineHost.RunFrames(1);
+                        break;
+                    case "sprite":
+                        string spriteOwner = line.Trim().Substring(words[0].Length).Trim();
+                        GameObject owner = EngineHost.Find(spriteOwner);
+                        Sprite sprite = owner == null ? null : owner.GetComponent<SpriteRenderer>() != null ? owner.GetComponent<SpriteRenderer>().sprite : owner.GetComponent<UnityEngine.UI.Image>()?.sprite;
+                        Console.WriteLine(spriteOwner + ": " + (owner == null ? "no object" : sprite == null ? "no sprite" : "sprite " + sprite.name));
                         break;
                     case "screen":
                         foreach (string screenLine in EngineHost.DescribeScreen())
