@@ -21,6 +21,9 @@ public class SkinsTests : GameTestBase
         Click("Skin 1");
         Assert.Equal("Flaky 1", Text("SkinName"));
         Assert.Equal("  300", Text("SkinCost"));
+        Assert.Equal(Color.white, Skins.CoinBar[1].color);
+        Assert.NotEqual(Color.white, Skins.CoinBar[2].color);
+        Assert.Equal(0.467f, Skins.FuelBar.fillAmount, 3);
         Click("BuySkin");
         Assert.Equal(700, GM.Coins);
         Assert.True(Open(1));
