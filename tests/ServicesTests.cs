@@ -1,0 +1,220 @@
+using System.Linq;
+using DailyRewardSystem;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+public class ServicesTests : GameTestBase
+{
+    bool WasLogged(string message) => EngineHost.Logged.Any(l => l.Item2 == message);
+
+    RateUsPopup ReviewPopup => Object.FindObjectOfType<RateUsPopup>();
+
+    void EndATry(string start = "Play")
+    {
+        Click(start);
+        Frames(10);
+        Swipe(540, 400, 540, 900);
+        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
+        {
+            Frames(1);
+        }
+        Assert.True(UI.EndLevelPopup.activeInHierarchy);
+    }
+
+    [Fact]
+    public void StorePurchasesAreUnpaidUnlessATestPaysForThem()
+    {
+        StartGame();
+        Click("Store");
+        Click("BuyCoins");
+        Click("BuyColorBundle");
+        Assert.Equal(0, GM.Coins);
+        Assert.False(GM.PurchasedSomething);
+        Assert.False(EngineHost.Click("RestorePurchases"));
+
+        UnityPurchasing.TestPurchasePaid("money150000");
+        Click("BuyCoins");
+        Assert.Equal(50000, GM.Coins);
+        UnityPurchasing.TestPurchasePaid("color_dragons_bundle");
+        Click("BuyColorBundle");
+        Assert.All(Enumerable.Range(0, 7), id => Assert.True(BlobManager.Instance.Blobs[id].GetComponent<BlobValues>().isAvilable));
+        Assert.True(GM.PurchasedSomething);
+        Click("BuyCoins");
+        Assert.Equal(50000, GM.Coins);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void WatchAdCoinsPay999OnceADayThen100()
+    {
+        StartGame();
+        Click("Store");
+        Assert.Equal("999", UI.StoreAdsCoinsText.text);
+        Click("WatchAdCoins");
+        Assert.Equal(999, GM.Coins);
+        Assert.Equal("100", UI.StoreAdsCoinsText.text);
+        Click("WatchAdCoins");
+        Assert.Equal(1099, GM.Coins);
+
+        StartGame();
+        Click("Store");
+        Assert.Equal("100", UI.StoreAdsCoinsText.text);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AdSkinCountsItsAdsDownAndOpensAtZero()
+    {
+        StartGame();
+        Click("Skins");
+        Click("Skin 8");
+        for (int left = 2; left >= 0; left--)
+        {
+            Click("SkinAd");
+            Assert.Equal(left, BlobManager.Instance.Blobs[8].GetComponent<BlobValues>().adsCount);
+            Assert.Equal(1f, Time.timeScale);
+        }
+        Assert.True(BlobManager.Instance.Blobs[8].GetComponent<BlobValues>().isAvilable);
+        Assert.Equal(3, GM.AdsSkinsWatched[8]);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void EverySecondFailedTryShowsAnInterstitial()
+    {
+        StartGame();
+        EndATry();
+        Assert.False(WasLogged("Ad is loaded, showing interstitial"));
+        EndATry("Retry");
+        Assert.True(WasLogged("Ad is loaded, showing interstitial"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AchievementsAndLeaderboardSignInAndShowWhatWasReported()
+    {
+        StartGame();
+        Click("Leaderboards");
+        Assert.False(Social.localUser.authenticated);
+        Click("Achievements");
+        Assert.True(Social.localUser.authenticated);
+        Click("Leaderboards");
+        Assert.True(WasLogged("Leaderboards: 0"));
+
+        EndATry();
+        Click("EndHome");
+        Click("Leaderboards");
+        Assert.True(WasLogged("LEADERBOARD_ID_HEIGHT " + (long)GM.HighScore));
+        Click("Achievements");
+        Assert.True(WasLogged("Achievements: 0"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void SharingPaysAndFollowingOpensThePage()
+    {
+        StartGame();
+        Click("Settings");
+        Click("Share");
+        Assert.Equal(100, GM.Coins);
+        Assert.True(GM.SHARE);
+        Click("Facebook");
+        Assert.True(WasLogged("OpenURL: https://facebook.example/studio/"));
+
+        EndATry();
+        int coins = GM.Coins;
+        Click("HighScoreShare");
+        Assert.Equal(coins + 50, GM.Coins);
+        Assert.True(WasLogged("Share sheet: I flew " + string.Format("{0:### ###}", GM.HighScore) + " m! Can you fly higher? http://link.example/share"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void FirstStartSchedulesRemindersAndTheChestReminderLaunchesTheGame()
+    {
+        StartGame();
+        var scheduled = NPBinding.NotificationService.Scheduled;
+        Assert.Equal(new[] { "3", "7" }, scheduled.Select(n => (string)n.UserInfo["days"]));
+        Assert.All(scheduled, n => Assert.Equal(eNotificationRepeatInterval.WEEK, n.RepeatInterval));
+        Assert.Equal("Your flame is waiting", scheduled[0].AndroidProperties.ContentTitle);
+
+        Click("MenuChest");
+        Click("ChestRemind");
+        var chest = scheduled.Last();
+        Assert.Equal("chest", chest.UserInfo["type"]);
+        Assert.Equal(eNotificationRepeatInterval.NONE, chest.RepeatInterval);
+
+        StartGame();
+        Assert.Empty(NPBinding.NotificationService.Scheduled);
+        NPBinding.NotificationService.ScheduleLocalNotification(chest);
+        NPBinding.NotificationService.LaunchFrom(chest.GetNotificationID());
+        Assert.True(WasLogged("Launched app from chest notification"));
+        Assert.True(WasLogged("Analytics event: Click notification  {chest=}"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ReviewPopupRatesWithFiveStarsAndIsNotAskedAgain()
+    {
+        StartGame();
+        Assert.True(ReviewPopup.gameObject.activeInHierarchy);
+        Click("Rate");
+        Assert.True(WasLogged("RateMyApp: rate it"));
+        Assert.Null(ReviewPopup);
+        Click("Store");
+        Click("Home");
+        Assert.Null(ReviewPopup);
+
+        StartGame();
+        Assert.True(GM.ratedApp);
+        Assert.Null(ReviewPopup);
+    }
+
+    [Fact]
+    public void FourStarsOnlyCloseTheReviewPopupAndFewerOpenTheFeedbackMail()
+    {
+        StartGame();
+        Click("Star 4");
+        Click("Rate");
+        Assert.Null(ReviewPopup);
+        Assert.False(GM.ratedApp);
+
+        Click("Store");
+        Click("Home");
+        Click("Star 2");
+        Click("Rate");
+        Assert.True(WasLogged("OpenURL: mailto:feedback@example.com?subject=Feedback&body="));
+        Assert.True(GM.ratedApp);
+        Assert.Null(ReviewPopup);
+    }
+
+    [Fact]
+    public void LaterIsRemembered()
+    {
+        StartGame();
+        Click("Later");
+        Assert.True(WasLogged("RateMyApp: remind me later"));
+        Assert.Null(ReviewPopup);
+        Click("Store");
+        Click("Home");
+        Assert.Null(ReviewPopup);
+
+        StartGame();
+        Assert.True(GM.notNowPressed);
+        Assert.Null(ReviewPopup);
+    }
+
+    [Fact]
+    public void MenuChestShowsReadyOnlyWhenTheTimedRewardIsAvailable()
+    {
+        StartGame();
+        Assert.True(UI.GetComponent<TimedRewardsInterface>().AnimatedChest.GetBool("Ready"));
+
+        PlayerPrefs.SetString(TimedRewards.NextRewardTimeKey, System.DateTime.Now.AddHours(1).ToString("O"));
+        PlayerPrefs.Save();
+        StartGame();
+        Assert.False(UI.GetComponent<TimedRewardsInterface>().AnimatedChest.GetBool("Ready"));
+    }
+}
