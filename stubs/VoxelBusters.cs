@@ -141,12 +141,15 @@ namespace VoxelBusters.NativePlugins
         /// <summary>The review view (the RateUsPopup object), handed in by the main scene.</summary>
         public static GameObject ReviewView { get; set; }
 
+        GameObject shown;
+
+        /// <summary>A copy of the review view while the game is neither rated nor put off, one at a time.</summary>
         public GameObject AskForReview(int level, bool rated, bool notNow)
         {
-            if (rated || notNow || ReviewView == null) return null;
-            GameObject view = UnityEngine.Object.Instantiate(ReviewView);
-            view.SetActive(true);
-            return view;
+            if (rated || notNow || ReviewView == null || shown != null) return null;
+            shown = UnityEngine.Object.Instantiate(ReviewView);
+            shown.SetActive(true);
+            return shown;
         }
 
         public void OnPressingRateItButton()

@@ -35,6 +35,11 @@ namespace UnityEngine
 
         public static void Reset(string dataFolder = null)
         {
+            foreach (GameObject g in objects)
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
             objects.Clear(); live.Clear(); pending.Clear(); endOfFrameDestroys.Clear(); timedDestroys.Clear();
             loads.Clear(); scenes.Clear(); Coroutines.all.Clear(); Logged.Clear(); Physics2D.contacts.Clear(); Physics2D.gravity = new Vector2(0, -9.81f);
             deferDepth = 0; assetDepth = 0; phase = Phase.Idle; fixedAccumulator = 0; mouseHeld = false; QuitRequested = false;
