@@ -22,7 +22,7 @@ public static class Program
         EngineHost.RunFrames(1);
         string scene = SceneManager.GetActiveScene().name;
         Console.WriteLine("scene: " + scene);
-        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
+        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, notification ID, screen, quit");
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -53,6 +53,10 @@ public static class Program
                     case "key":
                         if (words[1].ToLowerInvariant() != "escape") throw new ArgumentException("only escape");
                         EngineHost.PressKey(KeyCode.Escape);
+                        EngineHost.RunFrames(1);
+                        break;
+                    case "notification":
+                        NPBinding.NotificationService.LaunchFrom(words[1]);
                         EngineHost.RunFrames(1);
                         break;
                     case "screen":

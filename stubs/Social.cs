@@ -58,7 +58,7 @@ namespace UnityEngine
                 return user;
             }
 
-            public string id
+            public new string id
             {
                 get { return authenticated ? "local" : "0"; }
             }
