@@ -665,7 +665,7 @@ public class MainInterfaceManager : MonoBehaviour {
 	private IEnumerator CoinsChange(int targetAmount) {
 		string numberValue = OverallCoins.text.Replace(" ", string.Empty);
 		int currentAmount = int.Parse(numberValue);
-		// Ten steps, each four frames apart. The step size is (target - current) * i / 10 with
+		// Ten steps, each four frames apart. The step size is |target - current| * i / 10 with
 		// integer division, so i = 0 does not move. Going from 0 to 100: i=1 gives 10, and i=2
 		// gives 10 + 90*2/10 = 28.
 		for (int i = 0; i < 10; i++) {
@@ -673,7 +673,7 @@ public class MainInterfaceManager : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
 			yield return new WaitForEndOfFrame();
 			yield return new WaitForEndOfFrame();
-			currentAmount = (int) Mathf.MoveTowards(currentAmount, targetAmount, (targetAmount - currentAmount) * i / 10);
+			currentAmount = (int) Mathf.MoveTowards(currentAmount, targetAmount, Mathf.Abs(targetAmount - currentAmount) * i / 10);
 			OverallCoins.text = string.Format("{0:### ### ##0}", currentAmount);
 			if (OverallCoinsAnimation.IsPlaying("TopCoinPulse")) {
 				OverallCoinsAnimation.Stop();
