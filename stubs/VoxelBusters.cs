@@ -11,7 +11,10 @@ public static class NPBinding
 {
     public static Sharing Sharing { get; } = new Sharing();
     public static UserInterface UI { get; } = new UserInterface();
-    public static NotificationService NotificationService { get; } = new NotificationService();
+    public static NotificationService NotificationService
+    {
+        get { return NotificationService.Current(); }
+    }
     public static Utility Utility { get; } = new Utility();
 }
 
@@ -77,12 +80,36 @@ namespace VoxelBusters.NativePlugins
         }
     }
 
-    public class NotificationService
+    // A hidden object of the running engine, so that a fresh engine starts with no notifications and no listeners.
+    public class NotificationService : MonoBehaviour
     {
-        public static event Action<CrossPlatformNotification> DidLaunchWithLocalNotificationEvent;
-        public static event Action<CrossPlatformNotification> DidReceiveLocalNotificationEvent;
+        Action<CrossPlatformNotification> launched;
+
+        public static event Action<CrossPlatformNotification> DidLaunchWithLocalNotificationEvent
+        {
+            add { Current().launched += value; }
+            remove { Current().launched -= value; }
+        }
+
+        public static event Action<CrossPlatformNotification> DidReceiveLocalNotificationEvent
+        {
+            add { }
+            remove { }
+        }
 
         public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
+
+        internal static NotificationService Current()
+        {
+            NotificationService service = FindObjectOfType<NotificationService>();
+            if (service == null)
+            {
+                GameObject host = new GameObject("Notifications");
+                DontDestroyOnLoad(host);
+                service = host.AddComponent<NotificationService>();
+            }
+            return service;
+        }
 
         public void RegisterNotificationTypes(NotificationType types)
         {
@@ -100,7 +127,7 @@ namespace VoxelBusters.NativePlugins
         public void LaunchFrom(string notificationId)
         {
             CrossPlatformNotification notification = Scheduled.Find(n => n.id == notificationId);
-            if (DidLaunchWithLocalNotificationEvent != null) DidLaunchWithLocalNotificationEvent(notification);
+            if (launched != null) launched(notification);
         }
     }
 
@@ -114,12 +141,15 @@ namespace VoxelBusters.NativePlugins
         /// <summary>The review view (the RateUsPopup object), handed in by the main scene.</summary>
         public static GameObject ReviewView { get; set; }
 
+        GameObject shown;
+
+        /// <summary>A copy of the review view while the game is neither rated nor put off, one at a time.</summary>
         public GameObject AskForReview(int level, bool rated, bool notNow)
         {
-            if (rated || notNow || ReviewView == null) return null;
-            GameObject view = UnityEngine.Object.Instantiate(ReviewView);
-            view.SetActive(true);
-            return view;
+            if (rated || notNow || ReviewView == null || shown != null) return null;
+            shown = UnityEngine.Object.Instantiate(ReviewView);
+            shown.SetActive(true);
+            return shown;
         }
 
         public void OnPressingRateItButton()
