@@ -77,6 +77,7 @@ public static class Program
                         break;
                     case "place":
                         GameManager.Instance.blob.transform.position = new Vector3(Number(words[1]), Number(words[2]), 0);
+                        GameManager.Instance.blob.rBody.velocity = Vector2.zero;
                         EngineHost.RunFrames(1);
                         break;
                     default:
@@ -118,6 +119,11 @@ public static class Program
         foreach (var block in UnityEngine.Object.FindObjectsOfType<AdaptiveBlock>().OrderBy(b => b.transform.position.y))
         {
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "section {0} at {1:0.00}", block.name, block.transform.position.y));
+            int chestCoins = block.GetComponentsInChildren<ChestCoin>().Length;
+            if (chestCoins > 0)
+            {
+                Console.WriteLine("  " + chestCoins + " chest coins");
+            }
             foreach (Transform item in block.GetComponentsInChildren<Transform>())
             {
                 var go = item.gameObject;
@@ -129,6 +135,12 @@ public static class Program
                 }
             }
         }
+        foreach (var platform in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.CompareTag("Platform") && r.GetComponentInParent<AdaptiveBlock>() == null))
+        {
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "platform {0} at ({1:0.00}, {2:0.00})", platform.name, platform.transform.position.x, platform.transform.position.y));
+        }
+        var deadZone = UnityEngine.Object.FindObjectOfType<DeadZone>();
+        Console.WriteLine(deadZone == null ? "dead zone: off" : string.Format(CultureInfo.InvariantCulture, "dead zone at {0:0.00}", deadZone.transform.position.y));
         Console.WriteLine("try: coins " + PerTryInfo.Coins + ", flames " + PerTryInfo.Flames + ", rockets " + PerTryInfo.Rockets + ", magnets " + PerTryInfo.Magnets
             + ", breaks " + PerTryInfo.Breaks + ", sticky " + PerTryInfo.StickyPlatforms + ", bounces " + PerTryInfo.Bouncies + ", teleports " + PerTryInfo.Teleports);
     }
