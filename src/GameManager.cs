@@ -895,6 +895,10 @@ public class GameManager : MonoBehaviour
                 spawnedBlob.SetActive(false);
             }
         }
+        else
+        {
+            PerTryInfo.Reset();
+        }
         
         if (interfaceReference.GetComponent<DailyRewardSystem.TimedRewards>().RewardAvailable())
         {
