@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -17,9 +18,11 @@ public static class Program
         };
         EngineHost.RegisterScene(0, "Loading", LoadingScene.Build);
         EngineHost.RegisterScene(1, "Main", MainScene.Build);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        EngineHost.RunFrames(10);
-        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, screen, quit");
+        SceneManager.LoadScene(0);
+        EngineHost.RunFrames(1);
+        string scene = SceneManager.GetActiveScene().name;
+        Console.WriteLine("scene: " + scene);
+        Console.WriteLine("Ready. Commands: frames N, click NAME, swipe X1 Y1 X2 Y2, slider NAME VALUE, key escape, notification ID, screen, sprite NAME, quit");
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -52,6 +55,16 @@ public static class Program
                         EngineHost.PressKey(KeyCode.Escape);
                         EngineHost.RunFrames(1);
                         break;
+                    case "sprite":
+                        string spriteOwner = line.Trim().Substring(words[0].Length).Trim();
+                        GameObject owner = EngineHost.Find(spriteOwner);
+                        Sprite sprite = owner == null ? null : owner.GetComponent<SpriteRenderer>() != null ? owner.GetComponent<SpriteRenderer>().sprite : owner.GetComponent<UnityEngine.UI.Image>()?.sprite;
+                        Console.WriteLine(spriteOwner + ": " + (owner == null ? "no object" : sprite == null ? "no sprite" : "sprite " + sprite.name));
+                        break;
+                    case "notification":
+                        NPBinding.NotificationService.LaunchFrom(words[1]);
+                        EngineHost.RunFrames(1);
+                        break;
                     case "screen":
                         foreach (string screenLine in EngineHost.DescribeScreen())
                         {
@@ -66,6 +79,16 @@ public static class Program
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
             {
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+            }
+            if (SceneManager.GetActiveScene().name != scene)
+            {
+                scene = SceneManager.GetActiveScene().name;
+                Console.WriteLine("scene: " + scene);
+            }
+            if (EngineHost.QuitRequested)
+            {
+                Console.WriteLine("The game quit.");
+                return;
             }
         }
     }
