@@ -102,6 +102,7 @@ public class QuestsTests : GameTestBase
         Click("ClaimPermanent 1");
         Assert.True(GM.OpenedEnvironments[next.RewardAmount]);
         Assert.True(GM.environmentManager.kits[next.RewardAmount].isOpen);
+        // The claim saves before the next quest takes the slot; the next save (here Play, Home) keeps the chain.
         Click("Play");
         Click("Home");
 
