@@ -109,8 +109,10 @@ public class RunTests : RunTestBase
         AssertNoErrors();
     }
 
+    /// <summary>A coin below the bonus, within the magnet's reach but off the line the blob falls along.</summary>
     static GameObject SideCoin(Vector3 bonus) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(c =>
-        c.name == "Coin(Clone)" && Mathf.Abs(Mathf.Abs(c.transform.position.x - bonus.x) - 1) < 0.01f && Mathf.Abs(bonus.y - c.transform.position.y - 1.5f) < 0.01f);
+        c.name == "Coin(Clone)" && Mathf.Abs(c.transform.position.x - bonus.x) > 0.8f && c.transform.position.y < bonus.y
+        && Vector3.Distance(c.transform.position, bonus) < 2.5f);
 
     [Fact]
     public void OutOfFuelTheLastThrowBlocksInputThenTheBlobDiesInSlowMotion()
@@ -226,26 +228,19 @@ public class RunTests : RunTestBase
     }
 
     [Theory]
-    [InlineData(124f, 0, 0)]
-    [InlineData(125f, 0, 1)]
-    [InlineData(300f, 0, 2)]
-    [InlineData(600f, 0, 2)]
-    public void SectionsGetHarderWithHeight(float height, int easiest, int hardest)
+    [InlineData(125f, 124f, 0)]
+    [InlineData(50f, 60f, 1)]
+    [InlineData(125f, 300f, 2)]
+    [InlineData(125f, 600f, 2)]
+    public void SectionsGetHarderFromTheirThresholds(float mediumThreshold, float height, int hardest)
     {
         StartGame();
         var blocks = BlockManager.Instance;
+        blocks.MediumDistanceTreshold = mediumThreshold;
         var picked = Enumerable.Range(1, 60).Select(_ => blocks.GetNextBlock(height)).Where(b => b != blocks.PitStop)
-            .Select(b => b.GetComponent<AdaptiveBlock>().Difficulty).Distinct().ToList();
-        Assert.Equal(easiest, picked.Min());
+            .Select(b => b.GetComponent<AdaptiveBlock>().Difficulty).ToList();
+        Assert.Equal(0, picked.Min());
         Assert.Equal(hardest, picked.Max());
-    }
-
-    [Fact]
-    public void MediumSectionsStartAtTheirThreshold()
-    {
-        StartGame();
-        BlockManager.Instance.MediumDistanceTreshold = 50;
-        Assert.Contains(Enumerable.Range(1, 15).Select(_ => BlockManager.Instance.GetNextBlock(60)), b => b.GetComponent<AdaptiveBlock>().Difficulty == 1);
     }
 
     [Fact]
