@@ -38,7 +38,7 @@ public static partial class MainScene
             AddCustom(bounce, props, PlatformType.bounce, 1.5f, -3f);
             AddCustom(bounce, props, PlatformType.regenerateHp, -1f, 0f);
 
-            var hard = Section("Section Hard", 2);
+            var hard = Section("Section Hard", 2, 1.5f, -1.5f, 2f);
             hard.FuelPositions = new[] { new Vector2(0f, 1f), new Vector2(1.5f, 4f) };
             AddCustom(hard, props, PlatformType.falling, -1.5f, -3f);
             AddCustom(hard, props, PlatformType.moving, 1f, 0.5f);
