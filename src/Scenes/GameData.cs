@@ -337,8 +337,7 @@ public static partial class MainScene
     {
         if (blankSprite == null)
         {
-            blankSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            blankSprite.name = "Blank";
+            blankSprite = Blank("Blank");
         }
         return blankSprite;
     }

@@ -20,7 +20,7 @@ public static partial class MainScene
     {
         using (EngineHost.Assets())
         {
-            uiSprite = UiSprite("Blank");
+            uiSprite = Blank("Blank");
             var root = UiNode(null, "Interface");
             var mim = root.AddComponent<MainInterfaceManager>();
             var upgrades = root.AddComponent<UpgradeManager>();
@@ -38,9 +38,9 @@ public static partial class MainScene
             mim.LoadingCircle = UiImage(null, "LoadingCircle").gameObject;
             mim.ConfirmationWindowPrefab = UiConfirmationWindow();
             mim.FinishedQuestObject = UiFinishedQuest();
-            mim.coinsSprite = UiSprite("Coin");
-            mim.ChestIcon = UiSprite("ChestIcon");
-            mim.FinishIcon = UiSprite("FinishIcon");
+            mim.coinsSprite = Blank("Coin");
+            mim.ChestIcon = Blank("ChestIcon");
+            mim.FinishIcon = Blank("FinishIcon");
             var t = root.transform;
 
             var top = UiNode(t, "TopPanel").transform;
@@ -175,8 +175,8 @@ public static partial class MainScene
         UiImage(skins.SpecialSkillIcon.transform, "SpecialSkillIcon");
         UiClips(skins.SpecialSkillIcon, ("PopUpIcon", null), ("PopOutIcon", "Deactivate"));
         skins.SpecialSkillIcon.SetActive(false);
-        skins.WaterResistanceSprite = UiSprite("WaterResistance");
-        skins.BlackholeResistanceSprite = UiSprite("BlackholeResistance");
+        skins.WaterResistanceSprite = Blank("WaterResistance");
+        skins.BlackholeResistanceSprite = Blank("BlackholeResistance");
         skins.playButton = UiButton(s, "Upgrades").gameObject;
         mim.BuyButton = UiButton(s, "BuySkin");
         skins.buyButton = mim.BuyButton.gameObject;
@@ -263,9 +263,9 @@ public static partial class MainScene
         screen.scrollArea = UiScroll(s, "LevelScroll", "LevelList");
         screen.levelList = screen.scrollArea.content;
         screen.border = UiNode(s, "LevelBorder").transform;
-        screen.completedLevelIcon = UiSprite("LevelCompleted");
-        screen.openedLevelIcon = UiSprite("LevelOpen");
-        screen.closedLevelIcon = UiSprite("LevelLocked");
+        screen.completedLevelIcon = Blank("LevelCompleted");
+        screen.openedLevelIcon = Blank("LevelOpen");
+        screen.closedLevelIcon = Blank("LevelLocked");
         screen.selectedLevelNumberText = UiText(s, "SelectedLevel");
         screen.selectedLevelRewardText = UiText(s, "SelectedLevelReward");
         UiButton(s, "LevelPlay", mim.RestartButton);
@@ -490,13 +490,6 @@ public static partial class MainScene
         var image = UiNode(parent, name).AddComponent<Image>();
         image.sprite = uiSprite;
         return image;
-    }
-
-    static Sprite UiSprite(string name)
-    {
-        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
     }
 
     /// <summary>calls must be methods of objects inside the prefab (persistent calls follow the copy).</summary>
