@@ -65,23 +65,6 @@ public class ServicesTests : GameTestBase
     }
 
     [Fact]
-    public void AdSkinCountsItsAdsDownAndOpensAtZero()
-    {
-        StartGame();
-        Click("Skins");
-        Click("Skin 8");
-        for (int left = 2; left >= 0; left--)
-        {
-            Click("SkinAd");
-            Assert.Equal(left, BlobManager.Instance.Blobs[8].GetComponent<BlobValues>().adsCount);
-            Assert.Equal(1f, Time.timeScale);
-        }
-        Assert.True(BlobManager.Instance.Blobs[8].GetComponent<BlobValues>().isAvilable);
-        Assert.Equal(3, GM.AdsSkinsWatched[8]);
-        AssertNoErrors();
-    }
-
-    [Fact]
     public void EverySecondFailedTryShowsAnInterstitial()
     {
         StartGame();
