@@ -81,4 +81,20 @@ public class StartTests : GameTestBase
         Assert.Equal(0.3f, GM.GetComponents<AudioSource>()[0].volume, 3);
         Assert.Equal(0.2f, CameraControl.soundSource.volume, 3);
     }
+
+    [Fact]
+    public void BackKeyOpensTheExitPopupWhoseYesQuits()
+    {
+        StartGame();
+        EngineHost.PressKey(KeyCode.Escape);
+        Frames(1);
+        Assert.True(UI.ExitPopup.activeInHierarchy);
+        Click("ExitNo");
+        Assert.False(UI.ExitPopup.activeInHierarchy);
+
+        EngineHost.PressKey(KeyCode.Escape);
+        Frames(1);
+        Click("ExitYes");
+        Assert.True(EngineHost.QuitRequested);
+    }
 }
