@@ -132,6 +132,7 @@ public class GameManager : MonoBehaviour
     public bool isEndless;
 
     float playStartTime = 0;
+    float playTimeSaved = 0;
 
     [Space]
     [Header("Managers")]
@@ -1477,7 +1478,9 @@ public class GameManager : MonoBehaviour
         SetBool("PurchasedSomethiing", PurchasedSomething);
         SetBoolArray("OpenedEnvironment", OpenedEnvironments);
 
-        totalPlayTime += new TimeSpan(0, 0, (int)Time.time);
+        int secondsSinceSave = (int)(Time.time - playTimeSaved);
+        playTimeSaved += secondsSinceSave;
+        totalPlayTime += new TimeSpan(0, 0, secondsSinceSave);
 
         SetInt("TotalPlayTimeSeconds", totalPlayTime.Seconds);
         SetInt("TotalPlayTimeMinutes", totalPlayTime.Minutes);

@@ -155,4 +155,18 @@ public class SaveTests : GameTestBase
         StartGame();
         Assert.Equal(sessions + 2, GM.GameSessions);
     }
+
+    [Fact]
+    public void PlayTimeGrowsByTheTimePlayedOnly()
+    {
+        StartGame();
+        var before = GM.totalPlayTime;
+        Frames(600);
+        GM.SaveGame();
+        GM.SaveGame();
+        Frames(600);
+        GM.SaveGame();
+
+        Assert.InRange((GM.totalPlayTime - before).TotalSeconds, 19, 20);
+    }
 }
