@@ -67,6 +67,23 @@ public abstract class GameTestBase : IDisposable
 
     protected void Swipe(float x1, float y1, float x2, float y2) => EngineHost.Swipe(x1, y1, x2, y2);
 
+    /// <summary>Plays a try with one throw up to the given screen height until the end popup; a chest's refill is declined if asked.</summary>
+    protected void PlayATry(float swipeTo, string start = "Play", bool declineRefill = false)
+    {
+        Click(start);
+        Frames(10);
+        Swipe(540, 400, 540, swipeTo);
+        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
+        {
+            if (declineRefill && UI.RefillPopup.activeInHierarchy)
+            {
+                Click("RefillNo");
+            }
+            Frames(1);
+        }
+        Assert.True(UI.EndLevelPopup.activeInHierarchy);
+    }
+
     protected string Text(string name) => EngineHost.Find(name).GetComponent<Text>().text;
 
     protected void AssertNoErrors()

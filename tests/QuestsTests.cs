@@ -8,18 +8,6 @@ public class QuestsTests : GameTestBase
 {
     QuestManager Quests => GM.questManager;
 
-    void PlayATry()
-    {
-        Click("Play");
-        Frames(10);
-        Swipe(540, 400, 540, 1000);
-        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
-        {
-            Frames(1);
-        }
-        Assert.True(UI.EndLevelPopup.activeInHierarchy);
-    }
-
     QuestObject Popup() => UnityEngine.Object.FindObjectsOfType<QuestObject>().Single(q => q.name.StartsWith("FinishedQuest") && q.gameObject.activeInHierarchy && q.GetRewardButton.interactable);
 
     static void SetDate(string key, TimeSpan back)
@@ -38,7 +26,7 @@ public class QuestsTests : GameTestBase
         Assert.Same(Quests.AllPermanentQuests[0], Quests.ActivePermanentQuests.Single());
         Assert.True(UI.QuestButtonMarker.activeSelf);
 
-        PlayATry();
+        PlayATry(1000);
         Frames(30);
         Click("EndHome");
         var daily = Quests.ActiveDailyQuests.ToDictionary(q => q.Id, q => q.CurrentAmount);
@@ -68,7 +56,7 @@ public class QuestsTests : GameTestBase
         }
         falls.CurrentAmount = falls.TargetAmount - 1;
 
-        PlayATry();
+        PlayATry(1000);
         Frames(30);
         foreach (var quest in new[] { air, falls })
         {
@@ -138,7 +126,7 @@ public class QuestsTests : GameTestBase
         var distance = Quests.AllWeeklyQuests.First(q => q.questType == TargetType.FlyXDistance);
         Quests.ActiveWeeklyQuests = new System.Collections.Generic.List<IQuest> { distance };
 
-        PlayATry();
+        PlayATry(1000);
         Click("EndHome");
         Frames(60);
         Assert.Equal((int)GM.blob.ReachedHeight, distance.CurrentAmount);

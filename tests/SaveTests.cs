@@ -30,23 +30,6 @@ public class SaveTests : GameTestBase
         }
     }
 
-    void PlayATry(float swipeTo = 1000)
-    {
-        Click("Play");
-        Frames(10);
-        Swipe(540, 400, 540, swipeTo);
-        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
-        {
-            if (UI.RefillPopup.activeInHierarchy)
-            {
-                Click("RefillNo");
-            }
-            Frames(1);
-        }
-        Assert.True(UI.EndLevelPopup.activeInHierarchy);
-        Frames(30);
-    }
-
     static string Items(int count, Func<int, object> item) => "}" + string.Concat(Enumerable.Range(0, count).Select(i => item(i) + "|"));
 
     [Fact]
@@ -62,7 +45,8 @@ public class SaveTests : GameTestBase
         GM.PYRO1 = GM.SHARE = true;
         GM.ratedApp = true;
         GM.totalPlayTime = new TimeSpan(2, 30, 0);
-        PlayATry();
+        PlayATry(1000, declineRefill: true);
+        Frames(30);
         Click("EndHome");
         int coins = GM.Coins;
         float highScore = GM.HighScore;
@@ -133,7 +117,8 @@ public class SaveTests : GameTestBase
         StartGame();
         var tutorials = UI.tutorialManager;
         tutorials.BuyFlakyTutorialWatched = tutorials.WatchAdsTutorialWatched = tutorials.EnvironmentTutorialWatched = true;
-        PlayATry(1200);
+        PlayATry(1200, declineRefill: true);
+        Frames(30);
         Assert.Equal(1, GM.ChestsFound);
         Click("EndHome");
 

@@ -11,18 +11,6 @@ public class ServicesTests : GameTestBase
 
     RateUsPopup ReviewPopup => Object.FindObjectOfType<RateUsPopup>();
 
-    void EndATry(string start = "Play")
-    {
-        Click(start);
-        Frames(10);
-        Swipe(540, 400, 540, 900);
-        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
-        {
-            Frames(1);
-        }
-        Assert.True(UI.EndLevelPopup.activeInHierarchy);
-    }
-
     [Fact]
     public void StorePurchasesAreUnpaidUnlessATestPaysForThem()
     {
@@ -68,9 +56,9 @@ public class ServicesTests : GameTestBase
     public void EverySecondFailedTryShowsAnInterstitial()
     {
         StartGame();
-        EndATry();
+        PlayATry(900);
         Assert.False(WasLogged("Ad is loaded, showing interstitial"));
-        EndATry("Retry");
+        PlayATry(900, "Retry");
         Assert.True(WasLogged("Ad is loaded, showing interstitial"));
         AssertNoErrors();
     }
@@ -86,7 +74,7 @@ public class ServicesTests : GameTestBase
         Click("Leaderboards");
         Assert.True(WasLogged("Leaderboards: 0"));
 
-        EndATry();
+        PlayATry(900);
         Click("EndHome");
         Click("Leaderboards");
         Assert.True(WasLogged("LEADERBOARD_ID_HEIGHT " + (long)GM.HighScore));
@@ -106,7 +94,7 @@ public class ServicesTests : GameTestBase
         Click("Facebook");
         Assert.True(WasLogged("OpenURL: https://facebook.example/studio/"));
 
-        EndATry();
+        PlayATry(900);
         int coins = GM.Coins;
         Click("HighScoreShare");
         Assert.Equal(coins + 50, GM.Coins);

@@ -3,24 +3,12 @@ using Xunit;
 
 public class TutorialsTests : GameTestBase
 {
-    void PlayTry()
-    {
-        Click("Play");
-        Frames(10);
-        Swipe(540, 400, 540, 1200);
-        for (int i = 0; i < 1200 && !UI.EndLevelPopup.activeInHierarchy; i++)
-        {
-            Frames(1);
-        }
-        Assert.True(UI.EndLevelPopup.activeInHierarchy);
-    }
-
     [Fact]
     public void BuySkinSlidesRunAfterATryWithEnoughCoinsAndStayAwayAfterARestart()
     {
         StartGame();
         GM.Coins = 400;
-        PlayTry();
+        PlayATry(1200);
         int coins = GM.Coins;
         var slides = Object.FindObjectOfType<TutorialSlides>();
         Assert.NotNull(slides);
@@ -43,7 +31,7 @@ public class TutorialsTests : GameTestBase
         StartGame();
         Assert.True(UI.tutorialManager.BuyFlakyTutorialWatched);
         GM.Coins = 400;
-        PlayTry();
+        PlayATry(1200);
         Assert.Null(Object.FindObjectOfType<TutorialSlides>());
     }
 
