@@ -34,17 +34,7 @@ namespace Analytics
     {
         public static T Instance
         {
-            get
-            {
-                T instance = FindObjectOfType<T>();
-                if (instance == null)
-                {
-                    GameObject host = new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(host);
-                    instance = host.AddComponent<T>();
-                }
-                return instance;
-            }
+            get { return EngineHost.Service<T>(typeof(T).Name); }
         }
     }
 

@@ -129,14 +129,7 @@ namespace GoogleMobileAds.Api
 
         public static AdRunner Get()
         {
-            AdRunner runner = FindObjectOfType<AdRunner>();
-            if (runner == null)
-            {
-                GameObject host = new GameObject("Ads");
-                DontDestroyOnLoad(host);
-                runner = host.AddComponent<AdRunner>();
-            }
-            return runner;
+            return EngineHost.Service<AdRunner>("Ads");
         }
 
         public void NextFrame(Action action)

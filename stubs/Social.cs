@@ -48,14 +48,7 @@ namespace UnityEngine
 
             public static LocalUser Current()
             {
-                LocalUser user = FindObjectOfType<LocalUser>();
-                if (user == null)
-                {
-                    GameObject host = new GameObject("Social");
-                    DontDestroyOnLoad(host);
-                    user = host.AddComponent<LocalUser>();
-                }
-                return user;
+                return EngineHost.Service<LocalUser>("Social");
             }
 
             public new string id

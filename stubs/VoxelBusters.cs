@@ -101,14 +101,7 @@ namespace VoxelBusters.NativePlugins
 
         internal static NotificationService Current()
         {
-            NotificationService service = FindObjectOfType<NotificationService>();
-            if (service == null)
-            {
-                GameObject host = new GameObject("Notifications");
-                DontDestroyOnLoad(host);
-                service = host.AddComponent<NotificationService>();
-            }
-            return service;
+            return EngineHost.Service<NotificationService>("Notifications");
         }
 
         public void RegisterNotificationTypes(NotificationType types)

@@ -72,6 +72,19 @@ namespace UnityEngine
         public static void Wire(Events.UnityEvent e, Events.UnityAction call) => e.persistent.Add(call);
         public static void Wire<T>(Events.UnityEvent<T> e, Events.UnityAction<T> call) => e.persistent.Add(call);
 
+        /// <summary>The stand-ins' hidden object of the running engine: found, or made and kept across scene loads.</summary>
+        internal static T Service<T>(string name) where T : Component
+        {
+            T service = Object.FindObjectOfType<T>();
+            if (service == null)
+            {
+                GameObject host = new GameObject(name);
+                Object.DontDestroyOnLoad(host);
+                service = host.AddComponent<T>();
+            }
+            return service;
+        }
+
         public static GameObject Find(string name) => objects.FirstOrDefault(g => !g.destroyed && g.name == name);
 
         public static void SetMouse(float x, float y, bool held)
