@@ -11,7 +11,6 @@ public static partial class MainScene
     const string PlatformTag = "Platform";
     const string WallTag = "Wall";
     const float SectionHeight = 11.5f;
-    static Sprite blankSprite;
 
     public static LevelManager CreateLevelManager()
     {
@@ -224,7 +223,7 @@ public static partial class MainScene
         var props = ScriptableObject.CreateInstance<CustomPlatformClass>();
         props.name = "PlatformProperties";
         props.stickMaterial = new PhysicsMaterial2D();
-        props.hightlightSprite = props.fallingMaskSprite = BlankSprite();
+        props.hightlightSprite = props.fallingMaskSprite = Blank("Blank");
         props.hightlightOffset = 0.1f;
         props.icePrefab = Placeholder("Ice", null, "Untagged", 0f, 0f, 2.5f, 0.6f);
         props.stickPrefab = Placeholder("Sticky", null, "Untagged", 0f, 0f, 2.5f, 0.6f);
@@ -309,12 +308,8 @@ public static partial class MainScene
 
     static GameObject Placeholder(string name, Transform parent, string tag, float x, float y, float width, float height)
     {
-        var go = Node(name, parent, x, y);
+        var go = Tile(name, parent, new Vector3(x, y, 0f), new Vector2(width, height));
         go.tag = tag;
-        var renderer = go.AddComponent<SpriteRenderer>();
-        renderer.sprite = BlankSprite();
-        renderer.drawMode = SpriteDrawMode.Tiled;
-        renderer.size = new Vector2(width, height);
         return go;
     }
 
@@ -331,14 +326,5 @@ public static partial class MainScene
         var circle = go.AddComponent<CircleCollider2D>();
         circle.radius = radius;
         circle.isTrigger = true;
-    }
-
-    static Sprite BlankSprite()
-    {
-        if (blankSprite == null)
-        {
-            blankSprite = Blank("Blank");
-        }
-        return blankSprite;
     }
 }

@@ -171,7 +171,7 @@ public static partial class MainScene
         var go = new GameObject("BonusManager");
         var bonus = go.AddComponent<BonusManager>();
         bonus.blobStats = stats;
-        bonus.bonusList = new[] { Pickup("SlowMo"), Pickup("Rocket"), Pickup("Magnet") };
+        bonus.bonusList = new[] { BonusPrefab("SlowMo", 0.4f), BonusPrefab("Rocket", 0.4f), BonusPrefab("Magnet", 0.4f) };
         var field = new GameObject("MagnetField");
         field.layer = 2;
         var collider = field.AddComponent<CircleCollider2D>();
@@ -180,16 +180,6 @@ public static partial class MainScene
         field.AddComponent<MagnetField>();
         bonus.magnetFieldPrefab = field;
         bonus.CoinParticlePrefab = Particles("CoinParticles");
-        return go;
-    }
-
-    static GameObject Pickup(string name)
-    {
-        var go = Tile(name, null, Vector3.zero, new Vector2(0.8f, 0.8f));
-        go.tag = "Bonus";
-        var collider = go.AddComponent<CircleCollider2D>();
-        collider.isTrigger = true;
-        collider.radius = 0.4f;
         return go;
     }
 
