@@ -120,7 +120,7 @@ namespace VoxelBusters.NativePlugins
         public void LaunchFrom(string notificationId)
         {
             CrossPlatformNotification notification = Scheduled.Find(n => n.id == notificationId);
-            if (launched != null) launched(notification);
+            if (launched != null) EngineHost.HandleInput(() => launched(notification));
         }
     }
 

@@ -62,6 +62,22 @@ public class LevelsTests : GameTestBase
     }
 
     [Fact]
+    public void NextLevelStartsLevelTwoWithoutTheOldBlobTouchingItsFinish()
+    {
+        StartGame();
+        OpenLevelSelect();
+        Click("LevelPlay");
+        ReachFinish();
+
+        Click("NextLevel");
+        Frames(30);
+        Assert.False(UI.NextLevelScreen.activeInHierarchy);
+        Assert.Equal(100, GM.Coins);
+        Assert.Equal(1, GM.lastUncompleteLevel);
+        Assert.Equal(1, GM.CurrentLevel);
+    }
+
+    [Fact]
     public void ReplayPaysHalfTheFinishedLevelsReward()
     {
         StartGame();

@@ -100,9 +100,16 @@ namespace UnityEngine
             var button = objects.Where(g => !g.destroyed && g.name == objectName && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled && b.interactable);
             if (button == null) return false;
-            try { button.onClick.Invoke(); }
-            catch (Exception ex) { Debug.LogException(ex); }
+            HandleInput(button.onClick.Invoke);
             return true;
+        }
+
+        /// <summary>An input handed in between frames is handled as inside a frame's Update: what it destroys is gone before the next physics step.</summary>
+        internal static void HandleInput(Action handler)
+        {
+            try { handler(); }
+            catch (Exception ex) { Debug.LogException(ex); }
+            FlushDestroys();
         }
 
         public static void Swipe(float x1, float y1, float x2, float y2, int frames = 6)
@@ -174,6 +181,13 @@ namespace UnityEngine
                 timedDestroys.Remove(t);
                 Object.Destroy(t.obj);
             }
+            FlushDestroys();
+            Input.keysDown.Clear();
+            phase = Phase.Idle;
+        }
+
+        static void FlushDestroys()
+        {
             while (endOfFrameDestroys.Count > 0)
             {
                 var list = endOfFrameDestroys.ToList();
@@ -182,8 +196,6 @@ namespace UnityEngine
             }
             objects.RemoveAll(g => g.destroyed);
             live.RemoveAll(c => c.destroyed);
-            Input.keysDown.Clear();
-            phase = Phase.Idle;
         }
 
         static void RunStarts()
