@@ -63,7 +63,12 @@ public static class Program
                         Console.WriteLine(spriteOwner + ": " + (owner == null ? "no object" : sprite == null ? "no sprite" : "sprite " + sprite.name));
                         break;
                     case "notification":
-                        NPBinding.NotificationService.LaunchFrom(words[1]);
+                        if (!NPBinding.NotificationService.LaunchFrom(words[1]))
+                        {
+                            Console.WriteLine("no scheduled notification " + words[1]);
+                            break;
+                        }
+                        Console.WriteLine("opened from notification " + words[1]);
                         EngineHost.RunFrames(1);
                         break;
                     case "screen":
@@ -76,6 +81,11 @@ public static class Program
                         DescribeWorld();
                         break;
                     case "place":
+                        if (GameManager.Instance == null || GameManager.Instance.blob == null)
+                        {
+                            Console.WriteLine("no blob: start a try first");
+                            break;
+                        }
                         GameManager.Instance.blob.transform.position = new Vector3(Number(words[1]), Number(words[2]), 0);
                         GameManager.Instance.blob.rBody.velocity = Vector2.zero;
                         EngineHost.RunFrames(1);
@@ -88,6 +98,10 @@ public static class Program
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
             {
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message);
             }
             if (SceneManager.GetActiveScene().name != scene)
             {

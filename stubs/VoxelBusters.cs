@@ -2,6 +2,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 using VoxelBusters.NativePlugins;
@@ -80,10 +83,12 @@ namespace VoxelBusters.NativePlugins
         }
     }
 
-    // A hidden object of the running engine, so that a fresh engine starts with no notifications and no listeners.
+    // A hidden object of the running engine, so that a fresh engine starts with no listeners; the scheduled
+    // notifications are kept in the data folder, as a phone keeps them when the game closes.
     public class NotificationService : MonoBehaviour
     {
         Action<CrossPlatformNotification> launched;
+        bool loaded;
 
         public static event Action<CrossPlatformNotification> DidLaunchWithLocalNotificationEvent
         {
@@ -99,9 +104,36 @@ namespace VoxelBusters.NativePlugins
 
         public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
 
+        static string FilePath => Path.Combine(EngineHost.DataFolder, "notifications.txt");
+
         internal static NotificationService Current()
         {
-            return EngineHost.Service<NotificationService>("Notifications");
+            NotificationService service = EngineHost.Service<NotificationService>("Notifications");
+            if (!service.loaded)
+            {
+                service.loaded = true;
+                if (File.Exists(FilePath))
+                    foreach (string line in File.ReadAllLines(FilePath))
+                    {
+                        string[] fields = line.Split('\t').Select(Uri.UnescapeDataString).ToArray();
+                        var userInfo = new Dictionary<string, string>();
+                        for (int i = 4; i + 1 < fields.Length; i += 2) userInfo[fields[i]] = fields[i + 1];
+                        service.Scheduled.Add(new CrossPlatformNotification
+                        {
+                            id = fields[0], FireDate = DateTime.Parse(fields[1], null, DateTimeStyles.RoundtripKind),
+                            RepeatInterval = Enum.Parse<eNotificationRepeatInterval>(fields[2]), AlertBody = fields[3], UserInfo = userInfo
+                        });
+                    }
+            }
+            return service;
+        }
+
+        void Save()
+        {
+            File.WriteAllLines(FilePath, Scheduled.Select(n => string.Join("\t",
+                new[] { n.id, n.FireDate.ToString("O"), n.RepeatInterval.ToString(), n.AlertBody ?? "" }
+                    .Concat((n.UserInfo ?? new Hashtable()).Keys.Cast<object>().SelectMany(k => new[] { k.ToString(), n.UserInfo[k]?.ToString() ?? "" }))
+                    .Select(Uri.EscapeDataString))));
         }
 
         public void RegisterNotificationTypes(NotificationType types)
@@ -112,15 +144,18 @@ namespace VoxelBusters.NativePlugins
         {
             notification.id = (Scheduled.Count + 1).ToString();
             Scheduled.Add(notification);
+            Save();
             Debug.Log("Notification " + notification.id + " scheduled for " + notification.FireDate.ToString("O") + ": " + notification.AlertBody);
             return notification.id;
         }
 
-        /// <summary>For whoever plays the device (tests, host): the game is opened from the scheduled notification with this id.</summary>
-        public void LaunchFrom(string notificationId)
+        /// <summary>For whoever plays the device (tests, host): the game is opened from the scheduled notification with this id; false when none has it.</summary>
+        public bool LaunchFrom(string notificationId)
         {
             CrossPlatformNotification notification = Scheduled.Find(n => n.id == notificationId);
+            if (notification == null) return false;
             if (launched != null) EngineHost.HandleInput(() => launched(notification));
+            return true;
         }
     }
 

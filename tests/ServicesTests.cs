@@ -103,7 +103,7 @@ public class ServicesTests : GameTestBase
     }
 
     [Fact]
-    public void FirstStartSchedulesRemindersAndTheChestReminderLaunchesTheGame()
+    public void FirstStartSchedulesRemindersThatLaunchTheGameAfterARestart()
     {
         StartGame();
         var scheduled = NPBinding.NotificationService.Scheduled;
@@ -118,9 +118,11 @@ public class ServicesTests : GameTestBase
         Assert.Equal(eNotificationRepeatInterval.NONE, chest.RepeatInterval);
 
         StartGame();
-        Assert.Empty(NPBinding.NotificationService.Scheduled);
-        NPBinding.NotificationService.ScheduleLocalNotification(chest);
-        NPBinding.NotificationService.LaunchFrom(chest.GetNotificationID());
+        Assert.Equal(3, NPBinding.NotificationService.Scheduled.Count);
+        Assert.True(NPBinding.NotificationService.LaunchFrom("1"));
+        Assert.True(WasLogged("Launched app from 3 days"));
+        Assert.True(WasLogged("Analytics event: Click notification  {day=3}"));
+        Assert.True(NPBinding.NotificationService.LaunchFrom(chest.GetNotificationID()));
         Assert.True(WasLogged("Launched app from chest notification"));
         Assert.True(WasLogged("Analytics event: Click notification  {chest=}"));
         AssertNoErrors();
