@@ -540,7 +540,7 @@ public class GameManager : MonoBehaviour
                     {
                         Queue<IQuest> finshedQuests = new Queue<IQuest>();
                         finshedQuests.Enqueue(finished);
-                        UpdateQuestProgresses(finshedQuests);
+                        interfaceReference.ShowFinishedQuest(finshedQuests);
                     }
                 }
             }

@@ -405,7 +405,6 @@ public class MainInterfaceManager : MonoBehaviour {
 			StopCoroutine(RevivePopupCoroutine);
 		}
 		ReviveScreen.SetActive(false);
-		SwitchCoinDisplay(false);
 	}
 
 	public void ShowFinishedQuest(Queue<IQuest> questsToShow ) {
@@ -1055,6 +1054,7 @@ public class MainInterfaceManager : MonoBehaviour {
 		if (SystemInfo.deviceUniqueIdentifier != "0123456789abcdef0123456789abcdef") {
 			UnityEngine.Analytics.Analytics.CustomEvent("Press Environment Menu");
 		}
+		GestureSystem.SubscribeForGestures(RecieveEnvironmentGesture);
 		backButtonCallback = () => {
 			EnvironmentMenu.GetComponent<Animation>().Play("FadeOutEnvironment");
 			for (int i = 0; i < buttonsAnimations.Length; i++) {

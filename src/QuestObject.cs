@@ -85,6 +85,9 @@ public class QuestObject : MonoBehaviour
                 GetRewardButton.onClick.RemoveAllListeners();
                 GetRewardButton.onClick.AddListener(() =>
                 {
+                    // Each popup of a quest has its own listener: only the first claim pays.
+                    if (quest.Finished)
+                        return;
                     switch (quest.rewardType)
                     {
                         case RewardType.Coins:

@@ -78,6 +78,29 @@ public class LevelsTests : GameTestBase
     }
 
     [Fact]
+    public void FinishThatCompletesALevelQuestCountsTheTrysFlamesOnce()
+    {
+        StartGame();
+        var flames = GM.questManager.AllWeeklyQuests.First(q => q.questType == TargetType.CollectXFlames);
+        GM.questManager.ActiveWeeklyQuests = new System.Collections.Generic.List<IQuest> { flames };
+        var levelQuest = GM.questManager.ActivePermanentQuests.Single();
+        Assert.Equal(TargetType.FinishXLevel, levelQuest.questType);
+        OpenLevelSelect();
+        Click("LevelPlay");
+        Frames(10);
+        foreach (var bonus in EngineHost.Find("_STARTING PLATFORM").transform.parent.GetComponentsInChildren<Transform>().Where(t => t.name == "MassBonus(Clone)").ToList())
+        {
+            GM.blob.transform.position = bonus.position;
+            Frames(2);
+        }
+        Assert.Equal(2, PerTryInfo.Flames);
+
+        ReachFinish();
+        Assert.Equal(2, flames.CurrentAmount);
+        Assert.Contains(Object.FindObjectsOfType<QuestObject>(), q => q.name.StartsWith("FinishedQuest") && q.Description.Key == levelQuest.LocalizationKey);
+    }
+
+    [Fact]
     public void ReplayPaysHalfTheFinishedLevelsReward()
     {
         StartGame();

@@ -72,6 +72,25 @@ public class QuestsTests : GameTestBase
     }
 
     [Fact]
+    public void AQuestOfferedByTwoPopupsPaysOnce()
+    {
+        StartGame();
+        var air = Quests.ActiveDailyQuests[0];
+        air.CurrentAmount = air.TargetAmount - 1;
+        PlayATry(1000);
+        Frames(30);
+        Click("EndHome");
+        Frames(30);
+        var popups = UnityEngine.Object.FindObjectsOfType<QuestObject>().Where(q => q.name.StartsWith("FinishedQuest") && q.Description.Key == air.LocalizationKey).ToList();
+        Assert.Equal(2, popups.Count);
+
+        int coins = GM.Coins;
+        Click("FinishedQuestClaim");
+        Click("FinishedQuestClaim");
+        Assert.Equal(coins + air.RewardAmount, GM.Coins);
+    }
+
+    [Fact]
     public void ClaimedPermanentQuestPaysAndTheNextOfTheChainTakesItsPlace()
     {
         StartGame();

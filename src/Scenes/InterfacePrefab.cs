@@ -353,7 +353,7 @@ public static partial class MainScene
         UiText(mim.EndlessInfoObject.transform, "PlayersLabel", "", "UI/EndLevel/Players");
         mim.PlayersLiePercent = UiText(mim.EndlessInfoObject.transform, "PlayersPercent");
         mim.TipText = (RectTransform)UiText(end, "Tip", "", "UI/EndLevel/Tip").transform;
-        UiButton(end, "Retry", mim.RestartButton);
+        UiArg(UiButton(end, "Retry", mim.RestartButton), mim.EndLevelPopup, "SetActive", 0);
         UiButton(end, "EndHome", mim.PressHomeButton);
     }
 
