@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): rewarded video and interstitial ads that load on the next frame and play at once.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): rewarded video and interstitial ads that load on the next frame; a video plays over the game until the next frame.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -73,8 +73,12 @@ namespace GoogleMobileAds.Api
             Debug.Log("Rewarded video ad plays");
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
             if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
-            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
-            if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+            // The video plays over the game and ends on the next frame, as the SDK's callbacks come after Show returns.
+            AdRunner.Get().NextFrame(() =>
+            {
+                if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+                if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+            });
         }
     }
 

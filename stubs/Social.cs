@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a local user that signs in and keeps what is reported.
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a local user that signs in and keeps the reported achievements and each board's best score.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -20,7 +20,8 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            LocalUser.Current().scores[board] = score;
+            Dictionary<string, long> scores = LocalUser.Current().scores;
+            if (!scores.TryGetValue(board, out long best) || score > best) scores[board] = score;
             callback(true);
         }
 

@@ -41,9 +41,11 @@ public class ServicesTests : GameTestBase
         Click("Store");
         Assert.Equal("999", UI.StoreAdsCoinsText.text);
         Click("WatchAdCoins");
+        Frames(2);
         Assert.Equal(999, GM.Coins);
         Assert.Equal("100", UI.StoreAdsCoinsText.text);
         Click("WatchAdCoins");
+        Frames(2);
         Assert.Equal(1099, GM.Coins);
 
         StartGame();
@@ -64,22 +66,25 @@ public class ServicesTests : GameTestBase
     }
 
     [Fact]
-    public void AchievementsAndLeaderboardSignInAndShowWhatWasReported()
+    public void AchievementsAndTheBestScoreAreReportedWithTheAndroidIdsAndShown()
     {
         StartGame();
-        Click("Leaderboards");
-        Assert.False(Social.localUser.authenticated);
-        Click("Achievements");
         Assert.True(Social.localUser.authenticated);
-        Click("Leaderboards");
-        Assert.True(WasLogged("Leaderboards: 0"));
+        Click("Settings");
+        Click("Share");
+        Click("Facebook");
 
         PlayATry(900);
+        long best = (long)GM.HighScore;
+        PlayATry(500, "Retry");
+        Assert.True(GM.blob.ReachedHeight < best);
         Click("EndHome");
-        Click("Leaderboards");
-        Assert.True(WasLogged("LEADERBOARD_ID_HEIGHT " + (long)GM.HighScore));
         Click("Achievements");
-        Assert.True(WasLogged("Achievements: 0"));
+        Assert.True(WasLogged("Achievements: 2"));
+        Assert.True(WasLogged("ACHIEVEMENT_ID_SHARE 100%"));
+        Assert.True(WasLogged("ACHIEVEMENT_ID_FACEBOOK 100%"));
+        Click("Leaderboards");
+        Assert.True(WasLogged("LEADERBOARD_ID_HEIGHT " + best));
         AssertNoErrors();
     }
 

@@ -65,12 +65,15 @@ public class SkinsTests : GameTestBase
         Click("Skins");
         Click("Skin 8");
         Click("SkinAd");
+        Frames(2);
         Click("SkinAd");
+        Frames(2);
         Assert.Equal(2, GM.AdsSkinsWatched[8]);
         Assert.Equal("1", EngineHost.Find("Skin 8").transform.Find("ads").GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
         Assert.False(Open(8));
 
         Click("SkinAd");
+        Frames(2);
         Assert.True(Open(8));
         Assert.True(Skins.playButton.activeSelf);
         Assert.Equal(8, GM.SelectedSkinId);
