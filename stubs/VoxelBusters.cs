@@ -109,23 +109,25 @@ namespace VoxelBusters.NativePlugins
         internal static NotificationService Current()
         {
             NotificationService service = EngineHost.Service<NotificationService>("Notifications");
-            if (!service.loaded)
-            {
-                service.loaded = true;
-                if (File.Exists(FilePath))
-                    foreach (string line in File.ReadAllLines(FilePath))
-                    {
-                        string[] fields = line.Split('\t').Select(Uri.UnescapeDataString).ToArray();
-                        var userInfo = new Dictionary<string, string>();
-                        for (int i = 4; i + 1 < fields.Length; i += 2) userInfo[fields[i]] = fields[i + 1];
-                        service.Scheduled.Add(new CrossPlatformNotification
-                        {
-                            id = fields[0], FireDate = DateTime.Parse(fields[1], null, DateTimeStyles.RoundtripKind),
-                            RepeatInterval = Enum.Parse<eNotificationRepeatInterval>(fields[2]), AlertBody = fields[3], UserInfo = userInfo
-                        });
-                    }
-            }
+            if (!service.loaded) service.Load();
             return service;
+        }
+
+        void Load()
+        {
+            loaded = true;
+            if (!File.Exists(FilePath)) return;
+            foreach (string line in File.ReadAllLines(FilePath))
+            {
+                string[] fields = line.Split('\t').Select(Uri.UnescapeDataString).ToArray();
+                var userInfo = new Dictionary<string, string>();
+                for (int i = 4; i + 1 < fields.Length; i += 2) userInfo[fields[i]] = fields[i + 1];
+                Scheduled.Add(new CrossPlatformNotification
+                {
+                    id = fields[0], FireDate = DateTime.Parse(fields[1], null, DateTimeStyles.RoundtripKind),
+                    RepeatInterval = Enum.Parse<eNotificationRepeatInterval>(fields[2]), AlertBody = fields[3], UserInfo = userInfo
+                });
+            }
         }
 
         void Save()
