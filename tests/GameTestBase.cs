@@ -86,6 +86,8 @@ public abstract class GameTestBase : IDisposable
 
     protected string Text(string name) => EngineHost.Find(name).GetComponent<Text>().text;
 
+    protected bool WasLogged(string message) => EngineHost.Logged.Any(l => l.Item2 == message);
+
     protected void AssertNoErrors()
     {
         var errors = EngineHost.Logged.Where(l => l.Item1 == LogType.Exception || l.Item1 == LogType.Error).Select(l => l.Item2);

@@ -93,7 +93,7 @@ public class ReviveTests : RunTestBase
         Assert.Equal("5", Text("ReviveTimer"));
 
         Click("ReviveAccept");
-        Assert.Contains(EngineHost.Logged, l => l.Item2 == "Rewarded video ad plays");
+        Assert.True(WasLogged("Rewarded video ad plays"));
         Frames(40);
         Assert.True(Blob.gameObject.activeSelf);
         Assert.Equal(100, PerTryInfo.Coins);

@@ -167,7 +167,7 @@ public class RunTests : RunTestBase
         Assert.True(UI.RefillPopup.activeInHierarchy);
         Assert.False(Blob.enabled);
         Click("RefillAd");
-        Assert.Contains(EngineHost.Logged, l => l.Item2 == "Rewarded video ad plays");
+        Assert.True(WasLogged("Rewarded video ad plays"));
         Assert.True(Blob.enabled);
         Assert.Equal(mass + Blob.BaseMass, Blob.CurrentMass, 3);
         Assert.Equal(coins + 75, PerTryInfo.Coins);

@@ -7,8 +7,6 @@ using Xunit;
 
 public class ServicesTests : GameTestBase
 {
-    bool WasLogged(string message) => EngineHost.Logged.Any(l => l.Item2 == message);
-
     RateUsPopup ReviewPopup => Object.FindObjectOfType<RateUsPopup>();
 
     [Fact]

@@ -86,6 +86,6 @@ public class UpgradesTests : GameTestBase
         Click("Upgrade");
         Assert.Equal(100000, GM.Coins);
         Assert.Equal(5, Stats.CoinMultiplierLevel[0]);
-        Assert.Contains(EngineHost.Logged, l => l.Item2 == "Upgrade is already max level");
+        Assert.True(WasLogged("Upgrade is already max level"));
     }
 }
