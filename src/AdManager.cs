@@ -72,7 +72,7 @@ public class AdManager : MonoBehaviour {
 
     //Returns  true if the interstitial is loaded
     public bool interstitialIsLoaded() {
-        return interstitial.IsLoaded();
+        return interstitial != null && interstitial.IsLoaded();
     }
 
     //Requests a Test Rewarded Video

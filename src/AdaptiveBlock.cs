@@ -176,9 +176,7 @@ public class AdaptiveBlock : MonoBehaviour
         {
             for (int i = 0; i < CustomElements.Count; i++)
             {
-                // These instances are not added to the regenerate list, so OnDisable does not
-                // remove them.
-                Instantiate(CustomElements[i], (Vector2)transform.position + PrefabsPosition[i], PrefabsRotations[i], transform);
+                ObjectsToDestroyOnRegenerate.Add(Instantiate(CustomElements[i], (Vector2)transform.position + PrefabsPosition[i], PrefabsRotations[i], transform));
             }
         }
     }

@@ -184,7 +184,7 @@ public class BlobBehaviour : MonoBehaviour
             // drawn from the blob rather than from the finger.
             FingerOffset =  (Vector2) transform.position - (Vector2) Camera.main.ScreenToWorldPoint((Vector3)FirstInputPosition);
             if(powerMeterReference == null)
-                powerMeterReference = Instantiate(PowerMeter,Camera.main.ScreenToWorldPoint((Vector3) (FirstInputPosition + FingerOffset)),Quaternion.identity).GetComponent<PowerMeter>();
+                powerMeterReference = Instantiate(PowerMeter,Camera.main.ScreenToWorldPoint((Vector3) FirstInputPosition),Quaternion.identity).GetComponent<PowerMeter>();
             else
             {
                 powerMeterReference.transform.position = Camera.main.ScreenToWorldPoint(FirstInputPosition);
@@ -413,6 +413,13 @@ public class BlobBehaviour : MonoBehaviour
     {
         if(deathCoroutine != null)
             StopCoroutine(deathCoroutine);
+        // A stopped countdown lifts its slow motion and input block as its end would.
+        if (gameOver)
+        {
+            gameOver = false;
+            Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.015f * Time.timeScale;
+        }
     }
 
     #endregion

@@ -19,8 +19,7 @@ public class BlobManager : MonoBehaviour
     #region Singelton Initializer
 
     /// <summary>
-    /// The first instance is kept. A duplicate destroys its own object, yet still runs the lines
-    /// below.
+    /// The first instance is kept. A duplicate destroys its own object and stops there.
     /// </summary>
     private void Awake()
     {
@@ -33,6 +32,7 @@ public class BlobManager : MonoBehaviour
         else if (Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         //Set BlobManager to DontDestroyOnLoad so that it won't be destroyed when reloading our scene.
@@ -211,9 +211,8 @@ public class BlobManager : MonoBehaviour
         for (int i = 1; i < Blobs.Length; i++) //default blob excluded
         {
             var blobValue = Blobs[i].GetComponent<BlobValues>();
-            // The strict less-than means a skin costing exactly the coin balance is not reported.
             if (blobValue.openType == BlobValues.OpenType.Coin && !blobValue.isAvilable &&
-                blobValue.cost < coins)
+                blobValue.cost <= coins)
             {
                 return true;
             }
@@ -226,7 +225,7 @@ public class BlobManager : MonoBehaviour
     {
         // In the editor, availability is cleared at quit because changes made in play mode to
         // prefab assets would otherwise remain.
-        if (Application.platform == RuntimePlatform.WindowsEditor)
+        if (Application.isEditor)
         {
             for (int i = 0; i < Blobs.Length; i++)
             {

@@ -57,7 +57,7 @@ public class CameraControl : MonoBehaviour
     public static float DefaultSoundVolume = 0;
 
     public float UpperOffset = 1.9f;
-    public float LowerOffset = -5f;
+    public float LowerOffset = 5f;
 
     public static Transform target = null;
 

@@ -119,9 +119,8 @@ public class Chest : MonoBehaviour, IBonusObject
 
             coin.AddComponent<ChestCoin>();
 
-            // Fades the fire by the share of CoinAmount spawned; only 30 coins spawn, so with 225
-            // the rate drops only about 13 percent.
-            fire.emissionRate = (OriginalParticlesAmount - ((float)i / (float)CoinAmount) * OriginalParticlesAmount);
+            // Fades the fire by the share of the 30 coins spawned.
+            fire.emissionRate = (OriginalParticlesAmount - ((float)i / (float)coins.GetLength(0)) * OriginalParticlesAmount);
 
             // The collider is removed so the burst coins cannot be collected again or collide with
             // the player.

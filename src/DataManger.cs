@@ -316,9 +316,9 @@ public class GameData {
 
         DailyAdWatched = GameManager.Instance.DailyAdWatched;
 
-        // Stores only the Hours, Minutes and Seconds components of the TimeSpan, each in its own
-        // field.
-        totalPlayTimeHours = GameManager.Instance.totalPlayTime.Hours;
+        // Stores the whole hours, then the Minutes and Seconds components of the TimeSpan, each in
+        // its own field.
+        totalPlayTimeHours = (int)GameManager.Instance.totalPlayTime.TotalHours;
         totalPlayTimeMinutes = GameManager.Instance.totalPlayTime.Minutes;
         totalPlayTimeSeconds = GameManager.Instance.totalPlayTime.Seconds;
 

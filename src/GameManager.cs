@@ -216,6 +216,7 @@ public class GameManager : MonoBehaviour
         else if (Instance != this)
         {
             Destroy(gameObject);
+            yield break;
         }
 
         DontDestroyOnLoad(gameObject);
@@ -945,7 +946,7 @@ public class GameManager : MonoBehaviour
 
     public void Pause(bool isPause)
     {
-        Time.timeScale = isPause ? 1 : 0;
+        Time.timeScale = isPause ? 0 : 1;
         if (blob != null)
         {
             blob.enabled = !isPause;
@@ -1001,17 +1002,18 @@ public class GameManager : MonoBehaviour
         BinaryFormatter formatter = new BinaryFormatter();
         formatter.Binder = new VersionDeserializationBinder();
         string path = pathForDocumentsFile(FileName);
+        SetDictionaryVariables();
+        save.ints = SaveData.IntDictToString(ints);
+        save.floats = SaveData.FloatDictToString(floats);
+        save.bools = SaveData.BoolDictToString(bools);
+        save.intArrays = SaveData.IntArrayDictToString(intArrays);
+        save.floatArrays = SaveData.FloatArrayDictToString(floatArrays);
+        save.boolArrays = SaveData.BoolArrayDictToString(boolArrays);
         FileStream file = File.Create(pathForDocumentsFile(FileName));
         try
         {
-            SetDictionaryVariables();
-            save.ints = SaveData.IntDictToString(ints);
-            save.floats = SaveData.FloatDictToString(floats);
-            save.bools = SaveData.BoolDictToString(bools);
-            save.intArrays = SaveData.IntArrayDictToString(intArrays);
-            save.floatArrays = SaveData.FloatArrayDictToString(floatArrays);
-            save.boolArrays = SaveData.BoolArrayDictToString(boolArrays);
             formatter.Serialize(file, save);
+            Debug.Log("Saved succesfully using the new method");
         }
         catch (IOException e)
         {
@@ -1019,7 +1021,6 @@ public class GameManager : MonoBehaviour
         }
         finally{
             file.Close();
-            Debug.Log("Saved succesfully using the new method");
         }
     }
 
@@ -1207,6 +1208,8 @@ public class GameManager : MonoBehaviour
         try
         {
             lastGameLoginTime = new DateTime(DateTime.Now.Year, GetInt("LastLoginMonth"), GetInt("LastLoginDay"));
+            if (lastGameLoginTime > DateTime.Now)
+                lastGameLoginTime = lastGameLoginTime.AddYears(-1);
         }
         catch
         {
@@ -1313,6 +1316,8 @@ public class GameManager : MonoBehaviour
         try
         {
             lastGameLoginTime = new DateTime(DateTime.Now.Year, data.lastLoginMonth, data.lastLoginDay);
+            if (lastGameLoginTime > DateTime.Now)
+                lastGameLoginTime = lastGameLoginTime.AddYears(-1);
         }
         catch
         {
@@ -1484,7 +1489,7 @@ public class GameManager : MonoBehaviour
 
         SetInt("TotalPlayTimeSeconds", totalPlayTime.Seconds);
         SetInt("TotalPlayTimeMinutes", totalPlayTime.Minutes);
-        SetInt("TotalPlayTimeHours", totalPlayTime.Hours);
+        SetInt("TotalPlayTimeHours", (int)totalPlayTime.TotalHours);
     }
 
     void CheckBlobArrays()
@@ -1687,7 +1692,7 @@ public class GameManager : MonoBehaviour
         {
             sum += Heights[i];
         }
-        AverageHeightPerSession = sum / Heights.Count;
+        AverageHeightPerSession = sum / Mathf.Max(1, Heights.Count);
         if (AverageHeightPerSession <= 50)
             AverageHeightPerSession = 25;
         else if (AverageHeightPerSession > 50 && AverageHeightPerSession <= 100)

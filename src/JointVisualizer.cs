@@ -25,6 +25,8 @@ public class JointVisualizer : MonoBehaviour {
     void Start()
     {
         Joints = new Vector2[SizeX, SizeY];
+        if (Meshes != null)
+            foreach (Mesh mesh in Meshes) DestroyImmediate(mesh);
         Meshes = new Mesh[SizeX, SizeY];
         for (int x = 0; x < Joints.GetLength(0); x++)
         {
@@ -43,6 +45,8 @@ public class JointVisualizer : MonoBehaviour {
     private void OnEnable()
     {
         Joints = new Vector2[SizeX, SizeY];
+        if (Meshes != null)
+            foreach (Mesh mesh in Meshes) DestroyImmediate(mesh);
         Meshes = new Mesh[SizeX, SizeY];
         for (int x = 0; x < Joints.GetLength(0); x++)
         {

@@ -109,8 +109,8 @@ public class LevelScreenManager : MonoBehaviour {
 
     void CalculateScrollPosition() {
         // Integer division by 4 works in rows of four. Example: 21 levels, current level 9:
-        // (9/4)/(20/4) = 2/5 = 0.4. With fewer than 5 levels the divisor is 0.
-        float value = (float)(gameManager.CurrentLevel / 4) / (float)((levelManager.Levels.Count - 1) / 4);
+        // (9/4)/(20/4) = 2/5 = 0.4. With fewer than 5 levels the divisor is kept at 1.
+        float value = (float)(gameManager.CurrentLevel / 4) / (float)Mathf.Max(1, (levelManager.Levels.Count - 1) / 4);
         // verticalNormalizedPosition is 1 at the top, so the value is flipped.
         scrollArea.verticalNormalizedPosition = 1 - value;
     }

@@ -577,10 +577,10 @@ public class MainInterfaceManager : MonoBehaviour {
 
 	public void PassPerTryScore(float score, int coins, bool NewHighScore) {
 		float percentScore = 25;
-		// Share of a 2000 m reference, clamped to 0–99.99. A score of 1500 gives 75.0%, and 3000
-		// gives 99.99%.
+		// Share of a 2000 m reference, clamped to 0–99.9. A score of 1500 gives 75.0%, and 3000
+		// gives 99.9%.
 		percentScore = (score / 2000) * 100;
-		percentScore = Mathf.Clamp(percentScore, 0, 99.99f);
+		percentScore = Mathf.Clamp(percentScore, 0, 99.9f);
 		NotNewHighScoreObject.SetActive(!NewHighScore);
 		NewHighScoreObject.SetActive(NewHighScore);
 		HighScoreShareButton.gameObject.SetActive(NewHighScore);
@@ -700,9 +700,7 @@ public class MainInterfaceManager : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) {
 			if (GetComponent<AdManager>().isLoaded()) {
 				Debug.Log("Showing revive Ad");
-				// The callback opens the end screen at once, so the end popup and menu must be
-				// hidden after this call, not before.
-				HideLoadingCircle(ShowEndLevelPopup);
+				HideLoadingCircle();
 				EndLevelPopup.SetActive(false);
 				Menu.SetActive(false);
 				var blob = GameManager.Instance.spawnedBlob.GetComponent<BlobBehaviour>();
@@ -746,13 +744,13 @@ public class MainInterfaceManager : MonoBehaviour {
 			// When ShowEventedAd returns true, onChestAdViewed closes the popup. When it returns
 			// false, the popup is closed below and no mass is added.
 			if (GetComponent<AdManager>().ShowEventedAd(onChestAdViewed)) {
-			}
-			else {
 				Debug.Log("Showing Chest fire refill ad");
 				if (SystemInfo.deviceUniqueIdentifier != "0123456789abcdef0123456789abcdef") {
 					Analytics.MonoSingleton<Analytics.Flurry>.Instance.LogEvent("Reklama sunduk");
 					UnityEngine.Analytics.Analytics.CustomEvent("Show chest refill Ad");
 				}
+			}
+			else {
 				RefillPopup.SetActive(false);
 				MainPage.SetActive(true);
 				BottomPanel.SetActive(true);

@@ -43,8 +43,8 @@ public class QuestObject : MonoBehaviour
                 CurrentProgress.gameObject.SetActive(false);
                 TargetProgress.gameObject.SetActive(false);
                 ProgressBar.gameObject.SetActive(false);
-                if (quest.questType == TargetType.FinishXLevel)
-                    RewardAmountText.gameObject.SetActive(false);
+                RewardAmountText.gameObject.SetActive(quest.questType != TargetType.FinishXLevel);
+                RewardAmountText.text = String.Format("{0:### ##0}", quest.RewardAmount);
             }
             else
             {
@@ -64,6 +64,7 @@ public class QuestObject : MonoBehaviour
                     // The format puts a space as thousands separator, so 12500 shows as "12 500".
                     CurrentProgress.text = String.Format("{0:### ##0}", quest.CurrentAmount);
                     TargetProgress.text = $"/{String.Format("{0:### ##0}", quest.TargetAmount)}";
+                    RewardAmountText.gameObject.SetActive(true);
                     RewardAmountText.text = String.Format("{0:### ##0}", quest.RewardAmount);
                 }
                 else

@@ -203,22 +203,22 @@ public class SkinManager : MonoBehaviour
 		dragonHighlight.color = bValues.hightlightColor;
 		
 		// Black-hole resistance takes priority over water resistance. The icon animates only when
-		// it first appears, so its sprite is not swapped if it is already showing.
+		// it first appears; its sprite follows the selected skin.
 		if (bValues.BaseBlackHoleResistance > 0)
 		{		
+			SpecialSkillIcon.transform.GetChild(0).GetComponent<Image>().sprite = BlackholeResistanceSprite;
 			if (!SpecialSkillIcon.activeInHierarchy)
 			{
 				SpecialSkillIcon.SetActive(true);
-				SpecialSkillIcon.transform.GetChild(0).GetComponent<Image>().sprite = BlackholeResistanceSprite;
 				SpecialSkillIcon.GetComponent<Animation>().Play("PopUpIcon");
 			}
 		}
 		else if (bValues.BaseWaterResistance > 0)
 		{		
+			SpecialSkillIcon.transform.GetChild(0).GetComponent<Image>().sprite = WaterResistanceSprite;
 			if (!SpecialSkillIcon.activeInHierarchy)
 			{
 				SpecialSkillIcon.SetActive(true);
-				SpecialSkillIcon.transform.GetChild(0).GetComponent<Image>().sprite = WaterResistanceSprite;
 				SpecialSkillIcon.GetComponent<Animation>().Play("PopUpIcon");
 			}
 		}

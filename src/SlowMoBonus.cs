@@ -16,9 +16,7 @@ public class SlowMoBonus : MonoBehaviour
         {
             Time.timeScale -= Time.deltaTime;
             Time.fixedDeltaTime = Time.timeScale * 0.02f;
-            // 1 / SlowMoFactor is integer division: any factor above 1 gives 0, and a factor of 0
-            // throws.
-            if (Time.timeScale < (1 / SlowMoFactor))
+            if (Time.timeScale < (1f / SlowMoFactor))
             {
                 break;
             }

@@ -95,7 +95,7 @@ public class GestureSystem : MonoBehaviour {
                 //Normalize offset vector, to get gesture direction
                 offset.Normalize();
                 //Fill gesture data
-                Gesture gesture = new Gesture(offset, currentGestureEnding, offset.magnitude, currentTouchTime);
+                Gesture gesture = new Gesture(offset, currentGestureEnding, (currentGestureEnding - currentGestureStarting).magnitude, currentTouchTime);
                 //call callback function for gesture listener
                 if (lastRecognizedGesture != null)
                     lastRecognizedGesture(gesture);

@@ -17,6 +17,8 @@ public class Teleport : MonoBehaviour
         Gizmos.DrawRay(transform.position + transform.right, Quaternion.Euler(0, 0, 120) * transform.right / 2f);
         Gizmos.DrawRay(transform.position + transform.right, Quaternion.Euler(0, 0, -120) * transform.right / 2f);
 
+        if (reciever == null)
+            return;
         Gizmos.color = Color.red;
         Gizmos.DrawRay(reciever.position, reciever.right);
         Gizmos.DrawRay(reciever.position + reciever.right, Quaternion.Euler(0, 0, 120) * reciever.right / 2f);

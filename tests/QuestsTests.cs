@@ -62,6 +62,7 @@ public class QuestsTests : GameTestBase
         {
             var popup = Popup();
             Assert.Equal(quest.LocalizationKey, popup.Description.Key);
+            Assert.Equal(string.Format("{0:### ##0}", quest.RewardAmount), popup.RewardAmountText.text);
             int coins = GM.Coins;
             Click(popup.GetRewardButton.name);
             Assert.Equal(coins + quest.RewardAmount, GM.Coins);

@@ -92,8 +92,10 @@ public class ReviveTests : RunTestBase
         Assert.Equal("+100", Text("ReviveBonus"));
         Assert.Equal("5", Text("ReviveTimer"));
 
+        GM.totalPlayTime = TimeSpan.FromMinutes(8);
         Click("ReviveAccept");
         Assert.True(WasLogged("Rewarded video ad plays"));
+        Assert.False(WasLogged("Ad is not loaded, not showing Interstitial") || WasLogged("Ad is loaded, showing interstitial"));
         Frames(40);
         Assert.True(Blob.gameObject.activeSelf);
         Assert.Equal(100, PerTryInfo.Coins);

@@ -157,6 +157,27 @@ public class RunTests : RunTestBase
     }
 
     [Fact]
+    public void AChestReachedInTheSlowMotionEndsIt()
+    {
+        Play();
+        Blob.CurrentMass = 0;
+        Swipe(540, 400, 540, 1200);
+        Frames(50);
+        Swipe(540, 400, 540, 1200);
+        Assert.Equal(0.5f, Time.timeScale);
+        Transform fuel = null;
+        var chest = Climb(() => Object.FindObjectsOfType<Chest>().FirstOrDefault(c => (fuel = Object.FindObjectsOfType<Transform>()
+            .FirstOrDefault(t => t.name == "MassBonus(Clone)" && t.position.y < c.transform.position.y)) != null));
+        Place(fuel.position);
+        Place(chest.transform.position);
+        Click("RefillNo");
+        Frames(10);
+        Assert.Equal(1, Time.timeScale);
+        Swipe(540, 400, 540, 1200);
+        Assert.True(Blob.rBody.velocity.y > 5);
+    }
+
+    [Fact]
     public void AChestOpensTheRefillPopupAndPays75TimesItsCounter()
     {
         Play();
@@ -189,6 +210,7 @@ public class RunTests : RunTestBase
         chest = Climb(() => Object.FindObjectOfType<Chest>());
         mass = Blob.CurrentMass;
         coins = PerTryInfo.Coins;
+        System.Console.WriteLine($"B y {chest.transform.position.y} dz {BlockManager.Instance.GetDeadZone().transform.position.y} {BlockManager.Instance.GetDeadZone().activeSelf} ");
         Place(chest.transform.position);
         Click("RefillNo");
         Assert.Equal(mass, Blob.CurrentMass, 3);

@@ -18,6 +18,9 @@ public class SkinsTests : GameTestBase
         Frames(100);
         Assert.Equal(0.5f, Skins.SkinRect.horizontalNormalizedPosition, 3);
 
+        Click("Skin 3");
+        Click("Skin 2");
+        Assert.Same(Skins.WaterResistanceSprite, EngineHost.Find("SpecialSkillIcon").GetComponent<UnityEngine.UI.Image>().sprite);
         Click("Skin 1");
         Assert.Equal("Flaky 1", Text("SkinName"));
         Assert.Equal("  300", Text("SkinCost"));
