@@ -1644,6 +1644,7 @@ public class GameManager : MonoBehaviour
         yield return new WaitForSecondsRealtime(0.5f);
         AddPerTryCoin(100 + (150 * ReviveCounter));
         ReviveCounter++;
+        playStartTime = Time.time;
 
         BlobBehaviour fire = spawnedBlob.GetComponent<BlobBehaviour>();
 

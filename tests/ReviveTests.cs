@@ -93,6 +93,7 @@ public class ReviveTests : RunTestBase
         Assert.Equal("5", Text("ReviveTimer"));
 
         GM.totalPlayTime = TimeSpan.FromMinutes(8);
+        float accepted = Time.time;
         Click("ReviveAccept");
         Assert.True(WasLogged("Rewarded video ad plays"));
         Assert.False(WasLogged("Ad is not loaded, not showing Interstitial") || WasLogged("Ad is loaded, showing interstitial"));
@@ -110,6 +111,11 @@ public class ReviveTests : RunTestBase
         Swipe(540, 800, 540, 1100);
         Assert.True(Blob.CurrentMass < Blob.BaseMass);
         Assert.False(UI.EndLevelPopup.activeInHierarchy);
+        for (int i = 0; i < 1200 && Blob.gameObject.activeSelf; i++)
+        {
+            Frames(1);
+        }
+        Assert.InRange(PerTryInfo.SecondsInMidAir, 3, Time.time - accepted - 0.5f);
         AssertNoErrors();
     }
 
