@@ -399,6 +399,8 @@ public class BlobBehaviour : MonoBehaviour
     public void Revive()
     {
         gameOver = false;
+        SwipeAfterDeathCount = 0;
+        PreDeathBlock = false;
         gameObject.SetActive(true);
     }
 

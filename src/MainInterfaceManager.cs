@@ -1123,6 +1123,10 @@ public class MainInterfaceManager : MonoBehaviour {
 		EndLevelPopup.SetActive(false);
 		ExitPopup.SetActive(false);
 		ReviveScreen.SetActive(false);
+		RefillPopup.SetActive(false);
+		MainPage.SetActive(true);
+		BottomPanel.SetActive(true);
+		gameEvent = null;
 		if (SystemInfo.deviceUniqueIdentifier != "0123456789abcdef0123456789abcdef") {
 			UnityEngine.Analytics.Analytics.CustomEvent("Press Home Button");
 		}

@@ -120,6 +120,27 @@ public class ReviveTests : RunTestBase
     }
 
     [Fact]
+    public void ARevivedBlobHasItsLastThrowAgain()
+    {
+        using var server = new LocalServer();
+        Play();
+        Climb(() => Blob.ReachedHeight > 55 ? Blob : null);
+        Blob.CurrentMass = 0;
+        Swipe(540, 800, 540, 1100);
+        Place(Live("DeadZone(Clone)").transform.position);
+        for (int i = 0; i < 60 && !UI.ReviveScreen.activeInHierarchy; i++)
+        {
+            Frames(1);
+        }
+        Click("ReviveAccept");
+        Frames(40);
+        Blob.CurrentMass = 0;
+        Swipe(540, 800, 540, 1100);
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(Blob.rBody.velocity.y > 2);
+    }
+
+    [Fact]
     public void TheReviveCountdownEndsInTheEndPopup()
     {
         using var server = new LocalServer();

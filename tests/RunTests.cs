@@ -220,6 +220,19 @@ public class RunTests : RunTestBase
     }
 
     [Fact]
+    public void TheBackKeyOnTheRefillPopupGoesHomeToAMenuThatPlays()
+    {
+        Play();
+        Place(Climb(() => Object.FindObjectOfType<Chest>()).transform.position);
+        Assert.True(UI.RefillPopup.activeInHierarchy);
+        EngineHost.PressKey(KeyCode.Escape);
+        Frames(5);
+        Assert.False(UI.RefillPopup.activeInHierarchy);
+        Click("Play");
+        Assert.Null(UI.gameEvent);
+    }
+
+    [Fact]
     public void ADiamondAbove1000MetersIsPaidOnce()
     {
         Play();
