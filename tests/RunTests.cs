@@ -138,16 +138,22 @@ public class RunTests : RunTestBase
         AssertNoErrors();
     }
 
-    [Fact]
-    public void FuelRegainedInTheSlowMotionCancelsTheDeath()
+    /// <summary>With an empty tank, the last throw and then the swipe that starts the slow-motion death.</summary>
+    void StartTheDeathSlowMotion()
     {
-        Play();
-        var fuel = Climb(() => Live("MassBonus(Clone)"));
         Blob.CurrentMass = 0;
         Swipe(540, 400, 540, 1200);
         Frames(50);
         Swipe(540, 400, 540, 1200);
         Assert.Equal(0.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void FuelRegainedInTheSlowMotionCancelsTheDeath()
+    {
+        Play();
+        var fuel = Climb(() => Live("MassBonus(Clone)"));
+        StartTheDeathSlowMotion();
         Place(fuel.transform.position);
         Frames(130);
         Assert.Equal(1, Time.timeScale);
@@ -160,11 +166,7 @@ public class RunTests : RunTestBase
     public void AChestReachedInTheSlowMotionEndsIt()
     {
         Play();
-        Blob.CurrentMass = 0;
-        Swipe(540, 400, 540, 1200);
-        Frames(50);
-        Swipe(540, 400, 540, 1200);
-        Assert.Equal(0.5f, Time.timeScale);
+        StartTheDeathSlowMotion();
         Transform fuel = null;
         var chest = Climb(() => Object.FindObjectsOfType<Chest>().FirstOrDefault(c => (fuel = Object.FindObjectsOfType<Transform>()
             .FirstOrDefault(t => t.name == "MassBonus(Clone)" && t.position.y < c.transform.position.y)) != null));
