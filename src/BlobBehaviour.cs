@@ -182,13 +182,13 @@ public class BlobBehaviour : MonoBehaviour
             FirstInputPosition = Input.mousePosition;
             // This is the world offset from the touch point to the blob, so the aiming line is
             // drawn from the blob rather than from the finger.
-            FingerOffset =  (Vector2) transform.position - (Vector2) Camera.main.ScreenToWorldPoint((Vector3)FirstInputPosition);
+            FingerOffset =  (Vector2) transform.position - (Vector2) Camera.main.ScreenToWorldPoint(FirstInputPosition);
             if(powerMeterReference == null)
-                powerMeterReference = Instantiate(PowerMeter,Camera.main.ScreenToWorldPoint((Vector3) FirstInputPosition),Quaternion.identity).GetComponent<PowerMeter>();
+                powerMeterReference = Instantiate(PowerMeter,Camera.main.ScreenToWorldPoint(FirstInputPosition),Quaternion.identity).GetComponent<PowerMeter>();
             else
             {
                 powerMeterReference.transform.position = Camera.main.ScreenToWorldPoint(FirstInputPosition);
-                powerMeterReference.PositionPoints( Camera.main.ScreenToWorldPoint((Vector3) (FirstInputPosition+ FingerOffset)), Camera.main.ScreenToWorldPoint((Vector3) (FirstInputPosition+ FingerOffset)));
+                powerMeterReference.PositionPoints( Camera.main.ScreenToWorldPoint(FirstInputPosition+ FingerOffset), Camera.main.ScreenToWorldPoint(FirstInputPosition+ FingerOffset));
                 // A reused meter stays hidden at press time. The release code only resets it if
                 // something else has activated it.
                 powerMeterReference.gameObject.SetActive(false);
@@ -197,7 +197,7 @@ public class BlobBehaviour : MonoBehaviour
 
         if (Input.GetMouseButton(0))
         {
-            FingerOffset =  (Vector2) transform.position - (Vector2) Camera.main.ScreenToWorldPoint((Vector3)FirstInputPosition);
+            FingerOffset =  (Vector2) transform.position - (Vector2) Camera.main.ScreenToWorldPoint(FirstInputPosition);
             LastInputPosition = Input.mousePosition;
             if(powerMeterReference != null)
                 powerMeterReference.PositionPoints(Camera.main.ScreenToWorldPoint(FirstInputPosition) + (Vector3) FingerOffset,

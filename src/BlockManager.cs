@@ -187,7 +187,7 @@ public class BlockManager : MonoBehaviour
             var b = Instantiate(levelManager.GetBlockPrefab(Blocks[i].index));
             // Level sections are stacked 11.5 apart from the starting position; their triggers are
             // off, so nothing spawns beyond the queue.
-            b.transform.position = (StartingBlockSpawnPosition + new Vector3(0, 11.5f) * (float)i);
+            b.transform.position = (StartingBlockSpawnPosition + new Vector3(0, 11.5f) * i);
             b.GetComponent<BoxCollider2D>().enabled = false;
             var block = b.GetComponent<AdaptiveBlock>();
             block.CoinSpawnChance = 100;

@@ -247,12 +247,12 @@ public class GameManager : MonoBehaviour
         {
             if (LoadedTheGameSuccessfully)
             {
-                ((MainInterfaceManager) interfaceReference).UpdateCoinsButton(DailyAdWatched);
+                interfaceReference.UpdateCoinsButton(DailyAdWatched);
 
-                ((MainInterfaceManager) interfaceReference).UpdateScore(HighScore);
-                ((MainInterfaceManager) interfaceReference).RefreshCoins(Coins);
+                interfaceReference.UpdateScore(HighScore);
+                interfaceReference.RefreshCoins(Coins);
 
-                ((MainInterfaceManager) interfaceReference).ChangeGameMode(0);
+                interfaceReference.ChangeGameMode(0);
                 environmentManager.GM = this;
                 environmentManager.GetSceneStuff();
                 environmentManager.Initialize();

@@ -524,9 +524,7 @@ public class MainInterfaceManager : MonoBehaviour {
 		// The fire date is computed from local device time.
 		_notification.FireDate 	= DateTime.Now.AddSeconds(_fireAfterSec);
 		_notification.RepeatInterval = _repeatInterval;
-		// This cast holds because _userInfo is always created as a Dictionary<string,string>
-		// above.
-		_notification.UserInfo 	= (Dictionary <string,string>) _userInfo;
+		_notification.UserInfo 	= _userInfo;
 		_notification.SoundName = "Coin.mp3";
 
 		_notification.iOSProperties 		= _iosProperties;
@@ -576,10 +574,9 @@ public class MainInterfaceManager : MonoBehaviour {
 	}
 
 	public void PassPerTryScore(float score, int coins, bool NewHighScore) {
-		float percentScore = 25;
 		// Share of a 2000 m reference, clamped to 0–99.9. A score of 1500 gives 75.0%, and 3000
 		// gives 99.9%.
-		percentScore = (score / 2000) * 100;
+		float percentScore = (score / 2000) * 100;
 		percentScore = Mathf.Clamp(percentScore, 0, 99.9f);
 		NotNewHighScoreObject.SetActive(!NewHighScore);
 		NewHighScoreObject.SetActive(NewHighScore);
