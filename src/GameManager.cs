@@ -551,15 +551,15 @@ public class GameManager : MonoBehaviour
 
         if (((CurrentLevel + 1) % 5) == 0)
         {
-            float minutes = Time.time;
-            float seconds = Mathf.FloorToInt(minutes / 60);
-            minutes -= seconds * 60;
+            float seconds = Time.time;
+            float minutes = Mathf.FloorToInt(seconds / 60);
+            seconds -= minutes * 60;
 
             if (SystemInfo.deviceUniqueIdentifier != ApostolesAndeas)
             {
                 UnityEngine.Analytics.Analytics.CustomEvent("Level " + (CurrentLevel + 1) + " finished", new Dictionary<string, object>
                 {
-                    { "Time", string.Format("{0:00}:{1:00}", seconds, minutes) }
+                    { "Time", string.Format("{0:00}:{1:00}", minutes, seconds) }
                 });
             }
         }
@@ -1646,32 +1646,32 @@ public class GameManager : MonoBehaviour
         ReviveCounter++;
         playStartTime = Time.time;
 
-        BlobBehaviour fire = spawnedBlob.GetComponent<BlobBehaviour>();
+        BlobBehaviour revivedBlob = spawnedBlob.GetComponent<BlobBehaviour>();
 
-        fire.transform.position = new Vector2(0, -1.92f) + (Vector2)Camera.main.transform.position;
-        fire.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-        CameraControl.target = fire.transform;
+        revivedBlob.transform.position = new Vector2(0, -1.92f) + (Vector2)Camera.main.transform.position;
+        revivedBlob.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        CameraControl.target = revivedBlob.transform;
 
-        KillZone.SpawnSpawn();
+        KillZone.SpawnSafePlatform();
         if (isEndless)
         {
-            fire.SetMass(fire.BaseMass);
+            revivedBlob.SetMass(revivedBlob.BaseMass);
         }
         else
         {
-            fire.SetMass(fire.BaseMass * 0.4f);
+            revivedBlob.SetMass(revivedBlob.BaseMass * 0.4f);
         }
 
-        fire.Revive();
-        BlockManager.Instance.GetDeadZone().transform.position = new Vector3(BlockManager.Instance.GetDeadZone().transform.position.x, fire.transform.position.y - 11, 0);
+        revivedBlob.Revive();
+        BlockManager.Instance.GetDeadZone().transform.position = new Vector3(BlockManager.Instance.GetDeadZone().transform.position.x, revivedBlob.transform.position.y - 11, 0);
         BlockManager.Instance.GetDeadZone().SetActive(true);
 
 
         if (isEndless)
         {
-            fire.SetImmortal(true);
+            revivedBlob.SetImmortal(true);
             yield return new WaitForSeconds(3);
-            fire.SetImmortal(false);
+            revivedBlob.SetImmortal(false);
         }
     }
 

@@ -20,7 +20,7 @@ public class KillZone : MonoBehaviour
 	/// Needs SafePlatform assigned and a Start already run. The platform appears 3.92 units below
 	/// this object and is destroyed after 5 seconds.
 	/// </summary>
-	public static void SpawnSpawn()
+	public static void SpawnSafePlatform()
 	{
         Destroy(Instantiate(SafePlatform,(Vector2)transform.position + new Vector2(0,-3.92f), Quaternion.identity),5);
     }
