@@ -1009,7 +1009,7 @@ public class GameManager : MonoBehaviour
         save.intArrays = SaveData.IntArrayDictToString(intArrays);
         save.floatArrays = SaveData.FloatArrayDictToString(floatArrays);
         save.boolArrays = SaveData.BoolArrayDictToString(boolArrays);
-        FileStream file = File.Create(pathForDocumentsFile(FileName));
+        FileStream file = File.Create(path);
         try
         {
             formatter.Serialize(file, save);

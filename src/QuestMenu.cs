@@ -27,11 +27,6 @@ public class QuestMenu : MonoBehaviour
 		// its active list, or indexing throws.
 		if (GameManager.Instance.questManager.ActiveDailyQuests != null && GameManager.Instance.questManager.ActiveWeeklyQuests != null)
 		{
-			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-			// Tomorrow and next-week dates are computed but never read below.
-			System.DateTime TomorrowDate = (GameManager.Instance.DateOfDailyQuests + new System.TimeSpan(1, 0, 0, 0)).ToUniversalTime();
-			System.DateTime NextWeekDate = (GameManager.Instance.DateOfWeeklyQuests + new System.TimeSpan(7, 0, 0, 0)).ToUniversalTime();
-
 			for (int i = 0; i < GameManager.Instance.questManager.ActiveDailyQuests.Count; i++)
 			{
 				DailyQuests[i].AssignQuest(GameManager.Instance.questManager.ActiveDailyQuests[i]);

@@ -386,8 +386,7 @@ public class SkinManager : MonoBehaviour
 				!SystemInfo.deviceUniqueIdentifier.Equals("DEV_DEVICE_ID_3"))
 			{
 				string dragonName = blobs[id].GetComponent<BlobValues>().blobName;
-				Dictionary<string, string> id2 = new Dictionary<string, string>();
-				AppsFlyer.trackRichEvent("Buy dragon : " + dragonName, id2);
+				AppsFlyer.trackRichEvent("Buy dragon : " + dragonName, new Dictionary<string, string>());
 
 				string eventName = "Buy dragon";
 				Dictionary<string, object> param = new Dictionary<string, object>();
