@@ -183,7 +183,7 @@ public class BonusManager : MonoBehaviour
         int coinMulti = GameManager.Instance.blob.CoinMultiplier + blobStats.CoinMultiplier;
         GameManager.Instance.AddPerTryCoin(coinMulti);
         float randomVolume = UnityEngine.Random.Range(0.995f, 1.001f);
-        CameraControl.PlaySound(1, randomVolume);
+        CameraControl.PlaySound((int)SOUND.COIN_COLLECT, randomVolume);
     }
 
     private void Diamond()
@@ -193,21 +193,21 @@ public class BonusManager : MonoBehaviour
         GameManager.Instance.AddPerTryCoin(coinMulti);
 
         float randomVolume = UnityEngine.Random.Range(0.995f, 1.01f);
-        CameraControl.PlaySound(1, randomVolume);
+        CameraControl.PlaySound((int)SOUND.COIN_COLLECT, randomVolume);
     }
 
     private void MassBonus()
     {
         GameManager.Instance.INCREMENT_PYRO_ACHIEVEMENT();
         blob.AddMass((blobStats.MassMultiplier * FuelMass));
-        CameraControl.PlaySound(0);
+        CameraControl.PlaySound((int)SOUND.FISH_COLLECT);
     }
 
     private void SlowMo()
     {
         TurnOnTrail(SlowMoDuration);
         CheckCoroutine(SlowMo(SlowMoDuration), BonusType.Slowmo);
-        CameraControl.PlaySound(0, 0.5f);
+        CameraControl.PlaySound((int)SOUND.FISH_COLLECT, 0.5f);
     }
 
     private void Rocket(float additionalPower = 0)

@@ -25,6 +25,6 @@ public class InterfaceAnimationEventReciever : MonoBehaviour
     public void CoinSound() {
         // Small random pitch so repeated coin sounds do not sound identical.
         float _pitch = Random.Range(0.995f, 1.001f);
-        CameraControl.PlaySound(1, _pitch);
+        CameraControl.PlaySound((int)SOUND.COIN_COLLECT, _pitch);
     }
 }
