@@ -3,7 +3,7 @@ using UnityEngine;
 public class SlowMoBonus : MonoBehaviour
 {
     /// <summary>
-    /// Never assigned in the shown code, so it stays 0.
+    /// Never assigned, so it stays 0.
     /// </summary>
     public int SlowMoFactor { get; private set; }
     public void Bonus(BlobBehaviour blob)
