@@ -53,7 +53,7 @@ public sealed class LocalServer : IDisposable
                 await stream.WriteAsync(answer);
             }
         }
-        catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException)
+        catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
         {
         }
     }
